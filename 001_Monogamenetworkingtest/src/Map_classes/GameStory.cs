@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
-using Monogame_networking_test.Extensions;
 using Monogame_networking_test.Sprite_classes;
 using Monogame_networking_test.Main_menu;
 

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Monogame_networking_test.Extensions;
 using Monogame_networking_test.Sprite_classes;
 using Monogame_networking_test.Terminal;
 using Microsoft.Xna.Framework.Audio;

@@ -17,6 +17,7 @@ namespace Monogame_networking_test.Map_classes
     public class Map2D
     {
 
+        [XmlIgnore]
         public Texture2D tileSet;
         public int tileSetWidth = 10; // width of tileset in tiles on this map
         public int tileSetHeight = 10;// height of tileset in tiles on this map

@@ -50,6 +50,7 @@ namespace Monogame_networking_test.Sprite_classes
         public bool hasGun { get; set; } = true;
         public Gun gun = new Gun();
 
+        public long uniqueID;
         public double lastReceivedUpdate;
         public double lastSerialized;
 
@@ -61,6 +62,12 @@ namespace Monogame_networking_test.Sprite_classes
             currentAnim.endFrame = walkAnim.endFrame;
 
             sprite.loadSpriteContent(content);
+
+            sndWalk = content.Load<SoundEffect>(sndWalkName);
+            sndRun = content.Load<SoundEffect>(sndRunName);
+            sndHurt = content.Load<SoundEffect>(sndHurtName);
+            sndDies = content.Load<SoundEffect>(sndDiesName);
+            initSnd();
         }
 
         /// <summary>
@@ -346,20 +353,20 @@ namespace Monogame_networking_test.Sprite_classes
                     {
                         // boundBox.Bottom is an int, so the division truncates before Math.Floor
                         // runs; for negative coordinates this rounds toward zero.
-                        sprite.location.Y = (float)(Math.Floor(boundBox.Bottom / map.tileHeight)*map.tileHeight) - boundBox.Height/2f;
+                        sprite.location.Y = (float)(Math.Floor((double)(boundBox.Bottom / map.tileHeight))*map.tileHeight) - boundBox.Height/2f;
                     }
                     else if(!northCell.walkable && !northCell.hasItem)
                     {
-                        sprite.location.Y = (float)(Math.Floor(boundBox.Top / map.tileHeight) * map.tileHeight + (map.tileHeight + boundBox.Height/2));
+                        sprite.location.Y = (float)(Math.Floor((double)(boundBox.Top / map.tileHeight)) * map.tileHeight + (map.tileHeight + boundBox.Height/2));
                     }
 
                     if(!eastCell.walkable && !eastCell.hasItem)
                     {
-                        sprite.location.X = (float)(Math.Floor(boundBox.Right / map.tileWidth) * map.tileWidth - boundBox.Width/2);
+                        sprite.location.X = (float)(Math.Floor((double)(boundBox.Right / map.tileWidth)) * map.tileWidth - boundBox.Width/2);
                     }
                     else if(!westCell.walkable && !westCell.hasItem)
                     {
-                        sprite.location.X = (float)(Math.Floor(boundBox.Left / map.tileWidth) * map.tileWidth + (map.tileWidth + boundBox.Width / 2));
+                        sprite.location.X = (float)(Math.Floor((double)(boundBox.Left / map.tileWidth)) * map.tileWidth + (map.tileWidth + boundBox.Width / 2));
                     }
                     
                 }
@@ -429,7 +436,7 @@ namespace Monogame_networking_test.Sprite_classes
         }
 
 
-        public void draw(SpriteBatch spriteBatch, MapCamera camera, Map2D map, bool drawArmour)
+        public void draw(SpriteBatch spriteBatch, MapCamera camera, Map2D map, bool drawArmour = false)
         {
             sprite.drawSprite(spriteBatch, camera, map, (int)currentAnim.currentAnimPosition);
         }

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Audio;
 using Monogame_networking_test.Map_classes;
 using Microsoft.Xna.Framework;
 using Monogame_networking_test.Sprite_classes;
-using Monogame_networking_test.Framework.GameFramework;
+using static Monogame_networking_test.Framework.GameFramework;
 
 namespace Monogame_networking_test.Terminal {
     /// <summary>

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Monogame_networking_test.Framework.GameFramework;
+using static Monogame_networking_test.Framework.GameFramework;
 using System.Collections.Generic;
 
 namespace Monogame_networking_test.Terminal {

@@ -13,6 +13,7 @@ using Monogame_networking_test.Framework;
 using The_Mining_Colony_21.Sprite_classes;
 using Monogame_networking_test.Sprite_classes;
 using Monogame_networking_test.Networking_classes;
+using The_Mining_Colony_21.Networking_classes;
 using Monogame_networking_test.Map_classes;
 using System.Xml.Serialization;
 

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework;
 using Monogame_networking_test.Sprite_classes;
 using Monogame_networking_test.Map_classes;
 using Monogame_networking_test.Networking_classes;
+using The_Mining_Colony_21.Networking_classes;
 using Monogame_networking_test.Main_menu;
 using Monogame_networking_test.Framework;
 

@@ -43,7 +43,7 @@ namespace The_Mining_Colony_21.Framework
                 frameWork.gameMode = GameFramework.mode.edit;
             }
 
-            camera.scroll(level.map, localPlayer, 0, gameTime);
+            camera.scroll(level.map, localPlayer, 0);
         }
     }
 }

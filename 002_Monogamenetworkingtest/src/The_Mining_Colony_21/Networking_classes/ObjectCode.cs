@@ -3,10 +3,10 @@ namespace The_Mining_Colony_21.Networking_classes
     /// <summary>
     /// A byte base keeps each kind to one byte; values run 0, 1, 2 in declaration order.
     /// </summary>
-    enum MessageType : byte
+    enum ObjectCode : byte
     {
         empty,
-        playerPos,
+        playerUpdate,
         badGuyPos
     }
 }
