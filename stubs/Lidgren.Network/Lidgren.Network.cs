@@ -120,7 +120,7 @@ namespace Lidgren.Network
 		protected NetPeerConfiguration config;
 		protected NetManager manager;
 		Queue<NetIncomingMessage> incoming = new Queue<NetIncomingMessage>();
-		Dictionary<LiteNetLib.NetPeer, NetConnection> connections = new Dictionary<LiteNetLib.NetPeer, NetConnection>();
+		Dictionary<LiteNetLib.NetPeer, NetConnection> connections = new Dictionary<LiteNetLib.NetPeer, NetConnection>(ReferenceEqualityComparer.Instance);
 		protected long uniqueIdentifier = Random.Shared.NextInt64(1, long.MaxValue);
 
 		public NetPeer(NetPeerConfiguration configuration)
@@ -140,7 +140,11 @@ namespace Lidgren.Network
 				}
 			};
 			listener.PeerConnectedEvent += peer => queue(NetIncomingMessageType.StatusChanged, new byte[0], peer, connection(peer));
-			listener.PeerDisconnectedEvent += (peer, info) => queue(NetIncomingMessageType.StatusChanged, new byte[0], peer, connection(peer));
+			listener.PeerDisconnectedEvent += (peer, info) =>
+			{
+				queue(NetIncomingMessageType.StatusChanged, new byte[0], peer, connection(peer));
+				connections.Remove(peer);
+			};
 			listener.NetworkReceiveEvent += (peer, reader, channel, method) =>
 				queue(NetIncomingMessageType.Data, reader.GetRemainingBytes(), peer, connection(peer));
 			listener.NetworkReceiveUnconnectedEvent += (endPoint, reader, type) =>

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Monogame_networking_test.Map_classes;
+using The_Mining_Colony_21.Networking_classes;
 
 namespace Monogame_networking_test.Sprite_classes
 {
@@ -442,50 +443,52 @@ namespace Monogame_networking_test.Sprite_classes
         }
 
         /// <summary>
-        /// Layout: byte 0 is message type 1, bytes 1–8 hold the location X and Y, bytes 9–16 hold
-        /// moveDir X and Y, and bytes 17–20 hold the orientation. All are float32 in machine byte
-        /// order. PlayerCharacter.netUpdate reads these same offsets.
+        /// Layout: byte 0 is the object code playerUpdate, bytes 1–8 hold uniqueID (int64), bytes
+        /// 9–16 hold the location X and Y, bytes 17–24 hold moveDir X and Y, and bytes 25–28 hold
+        /// the orientation. All are in machine byte order. PlayerCharacter.netUpdate reads these
+        /// same offsets.
         /// </summary>
         public byte[] serializeState(GameTime gameTime)
         {
             float deltaT = (float)(gameTime.TotalGameTime.TotalMilliseconds - lastSerialized);
 
-            //one byte for message identification, 16 bytes for position and movement vectors, 4 for orientation
-            byte[] buffer = new byte[21];
+            //one byte for message identification, 8 for the id, 16 for position and movement vectors, 4 for orientation
+            byte[] buffer = new byte[29];
 
             byte[] positionBuffer;
             
-            buffer[0] = 1;
+            buffer[0] = (byte)ObjectCode.playerUpdate;
+            BitConverter.GetBytes(uniqueID).CopyTo(buffer, 1);
 
             positionBuffer = BitConverter.GetBytes(sprite.location.X);
-            buffer[1] = positionBuffer[0];
-            buffer[2] = positionBuffer[1];
-            buffer[3] = positionBuffer[2];
-            buffer[4] = positionBuffer[3];
-
-            positionBuffer = BitConverter.GetBytes(sprite.location.Y);
-            buffer[5] = positionBuffer[0];
-            buffer[6] = positionBuffer[1];
-            buffer[7] = positionBuffer[2];
-            buffer[8] = positionBuffer[3];
-
-            positionBuffer = BitConverter.GetBytes(sprite.moveDir.X);
             buffer[9] = positionBuffer[0];
             buffer[10] = positionBuffer[1];
             buffer[11] = positionBuffer[2];
             buffer[12] = positionBuffer[3];
 
-            positionBuffer = BitConverter.GetBytes(sprite.moveDir.Y);
+            positionBuffer = BitConverter.GetBytes(sprite.location.Y);
             buffer[13] = positionBuffer[0];
             buffer[14] = positionBuffer[1];
             buffer[15] = positionBuffer[2];
             buffer[16] = positionBuffer[3];
 
-            positionBuffer = BitConverter.GetBytes(sprite.orientation);
+            positionBuffer = BitConverter.GetBytes(sprite.moveDir.X);
             buffer[17] = positionBuffer[0];
             buffer[18] = positionBuffer[1];
             buffer[19] = positionBuffer[2];
             buffer[20] = positionBuffer[3];
+
+            positionBuffer = BitConverter.GetBytes(sprite.moveDir.Y);
+            buffer[21] = positionBuffer[0];
+            buffer[22] = positionBuffer[1];
+            buffer[23] = positionBuffer[2];
+            buffer[24] = positionBuffer[3];
+
+            positionBuffer = BitConverter.GetBytes(sprite.orientation);
+            buffer[25] = positionBuffer[0];
+            buffer[26] = positionBuffer[1];
+            buffer[27] = positionBuffer[2];
+            buffer[28] = positionBuffer[3];
 
             // The time stamp is kept so the next call can work out the time since the last send.
             lastSerialized = gameTime.TotalGameTime.TotalMilliseconds;
