@@ -2,14 +2,19 @@ using System;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
-using Monogame_networking_test;
+using Microsoft.Xna.Framework.Input;
+using Monogame_networking_test.Framework;
+using Monogame_networking_test.Map_classes;
+using Monogame_networking_test.Sprite_classes;
+using The_Mining_Colony_21.Framework;
 using Xunit;
 
 namespace Monogame_networking_test.Tests
 {
     /// <summary>
     /// Runs Game1 as Program does, in the folder that holds the levels (an X display is needed:
-    /// xvfb-run). One game at a time, since each binds the local server's port.
+    /// xvfb-run). One game at a time; they are not disposed, since disposing a game ends the
+    /// process's sound.
     /// </summary>
     [Collection("Game")]
     public class GameTests
@@ -29,11 +34,43 @@ namespace Monogame_networking_test.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
         }
 
+        /// <summary>
+        /// Starts the program on TEST2 and then a level, as Start game does.
+        /// </summary>
+        public static Game1 startLevel()
+        {
+            Directory.SetCurrentDirectory(levelsDir());
+            Game1 game = new Game1();
+            game.RunOneFrame();
+            field<GameFramework>(game, "frameWork").gameMode = GameFramework.mode.levelBriefing;
+            game.RunOneFrame();
+            play(game, 1);
+            return game;
+        }
+
+        static double time = 1000;
+
+        /// <summary>
+        /// Game-mode frames of 16 ms with the given keys held, as Game1's game case runs them.
+        /// </summary>
+        public static void play(Game1 game, int frames, params Keys[] keys)
+        {
+            GameFramework frameWork = field<GameFramework>(game, "frameWork");
+            for (int i = 0; i < frames; i++)
+            {
+                time += 16;
+                frameWork.keyState = new KeyboardState(keys);
+                field<GameControl>(game, "gameControl").update(frameWork, game.level, field<MapCamera>(game, "camera"),
+                    field<PlayerCharacter>(game, "localPlayer"), new GameTime(TimeSpan.FromMilliseconds(time), TimeSpan.FromMilliseconds(16)), game.story, game.badGuys);
+                frameWork.lastKeyState = frameWork.keyState;
+            }
+        }
+
         [Fact]
         public void StartsWithContentAndTest2Loaded()
         {
             Directory.SetCurrentDirectory(levelsDir());
-            using (Game1 game = new Game1())
+            Game1 game = new Game1();
             {
                 game.RunOneFrame();
 

@@ -136,7 +136,7 @@ namespace Monogame_networking_test
 			localPlayer.sndRunName = "sfx/step_cloth2";
 			localPlayer.sndHurtName = "sfx/sndPlayerHurt";
 			localPlayer.sndDiesName = "sfx/sndPlayerDies";
-			localPlayer.loadContent(this.Content);
+			localPlayer.loadPlayerContent(this.Content);
 
 			// load player spawn, maps and so on
 			FileName levelFile = new FileName("", "TEST2");
@@ -185,12 +185,12 @@ namespace Monogame_networking_test
 					editControls.menuHeight = 5;
 					break;
 				case GameFramework.mode.game:
-					gameControl.update(frameWork, level, camera, localPlayer, gameTime);
+					gameControl.update(frameWork, level, camera, localPlayer, gameTime, story, badGuys);
 					editControls.menuHeight = 0;
 					break;
 
 				case GameFramework.mode.inGameTerminal:
-
+					level.terminal.update(frameWork.keyState, ref frameWork.gameMode, level, localPlayer);
 					break;
 
 				case GameFramework.mode.gameMenu:
@@ -210,11 +210,10 @@ namespace Monogame_networking_test
 					break;
 
 				case GameFramework.mode.levelFinished:
-					break;
-
 				case GameFramework.mode.gameOver:
 					// Any key pressed after a frame with no keys down returns to the main menu, so
-					// a key still held from play does not skip the game over screen.
+					// a key still held from play does not skip the game over or level finished
+					// screen.
 					if ((lastKeyState.GetPressedKeys().Length == (int)0) & (frameWork.keyState.GetPressedKeys().Length != (int)0))
 					{
 						frameWork.gameMode = GameFramework.mode.mainMenu;
@@ -226,6 +225,10 @@ namespace Monogame_networking_test
 					break;
 
 				case GameFramework.mode.levelBriefing:
+					// Each start loads the level afresh, with a new player and bad guys, and runs
+					// its initGame.
+					story.loadLevel(ref level, ref badGuys, ref localPlayer, Content, camera, mainMenu);
+					localPlayer.loadPlayerContent(Content);
 					// The briefing shows for one frame only before the game starts.
 					frameWork.gameMode = GameFramework.mode.game;
 					break;
@@ -279,6 +282,7 @@ namespace Monogame_networking_test
 
 						frameWork.netClient.remotePlayers.draw(spriteBatch, camera, map);
 						frameWork.netServer.drawServerView(spriteBatch, camera, map);
+						level.draw(spriteBatch, camera, DecorativeAnim.decorationDrawOrder.AbovePlayer);
 
 						// The first batch is ended here so the terminal and editor can draw with
 						// their own blend states; a new batch is opened for the HUD and closed at

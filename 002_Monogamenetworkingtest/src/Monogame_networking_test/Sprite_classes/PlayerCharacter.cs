@@ -77,8 +77,16 @@ namespace Monogame_networking_test.Sprite_classes
 
         public void copyFrom(PlayerCharacter template)
         {
-            //copy the animation description from the template
+            //copy the animation description, life and sound names from the template
             walkAnim = template.walkAnim;
+            startLife = template.startLife;
+            life = template.life;
+            sndWalkName = template.sndWalkName;
+            sndRunName = template.sndRunName;
+            sndHurtName = template.sndHurtName;
+            sndDiesName = template.sndDiesName;
+            sndPickupItemName = template.sndPickupItemName;
+            sndPickupCreditName = template.sndPickupCreditName;
             currentAnim = template.currentAnim;
             sprite.copyFrom(template.sprite);
         }

@@ -11,11 +11,13 @@ namespace The_Mining_Colony_21.Framework
     {
         private Movement p1Move = new Movement();
 
-        public void update(GameFramework frameWork, Level level, MapCamera camera, PlayerCharacter localPlayer, GameTime gameTime)
+        public void update(GameFramework frameWork, Level level, MapCamera camera, PlayerCharacter localPlayer, GameTime gameTime, GameStory story, BadGuys badGuys)
         {
-            // This runs every frame, so it overrides any walkSpeed set elsewhere before the
-            // controls read it.
+            // This runs every frame, so it overrides any walkSpeed and runSpeed set elsewhere
+            // before the controls read them. They are pixels per millisecond, since the player's
+            // update scales the move by the time since the last frame.
             localPlayer.walkSpeed = 0.15f;
+            localPlayer.runSpeed = 0.5f;
 
             if (frameWork.controlType == GameFramework.controlTypes.mouse)
             {
@@ -28,6 +30,16 @@ namespace The_Mining_Colony_21.Framework
             }
 
             localPlayer.update(frameWork.keyState, gameTime, p1Move, level.map, camera);
+
+            // Doors in the way open, items underfoot are taken or used, and the map's doors and
+            // switches run their timers.
+            localPlayer.checkDoor(level.map);
+            GameFramework.mode itemMode = localPlayer.checkItem(level, frameWork.keyState, p1Move, story);
+            if (itemMode != GameFramework.mode.noChange)
+            {
+                frameWork.gameMode = itemMode;
+            }
+            level.update(camera, localPlayer, badGuys, 0);
 
             // Menu and editor switches fire only on the frame the key goes down, not while it is
             // held.

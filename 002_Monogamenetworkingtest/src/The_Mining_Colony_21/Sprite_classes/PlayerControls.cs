@@ -109,13 +109,12 @@ namespace The_Mining_Colony_21.Sprite_classes
                     {
                         speed = 0.0f;
                     }
-
-                    // newMovement.speed and move are written only in this decelerating branch.
-                    newMovement.speed = speed;
-                    newMovement.move = new Vector2((float)(speed * Math.Cos(currentOrientation)),
-                        (float)(speed * Math.Sin(currentOrientation)));
                 }
             }
+
+            newMovement.speed = speed;
+            newMovement.move = new Vector2((float)(speed * Math.Cos(currentOrientation)),
+                (float)(speed * Math.Sin(currentOrientation)));
 
             lastKeyState = keyState;
             lastMouseState = mouseState;
