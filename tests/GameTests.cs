@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -7,6 +8,7 @@ using Monogame_networking_test.Framework;
 using Monogame_networking_test.Map_classes;
 using Monogame_networking_test.Sprite_classes;
 using The_Mining_Colony_21.Framework;
+using The_Mining_Colony_21.Sprite_classes;
 using Xunit;
 
 namespace Monogame_networking_test.Tests
@@ -60,8 +62,15 @@ namespace Monogame_networking_test.Tests
             {
                 time += 16;
                 frameWork.keyState = new KeyboardState(keys);
-                field<GameControl>(game, "gameControl").update(frameWork, game.level, field<MapCamera>(game, "camera"),
-                    field<PlayerCharacter>(game, "localPlayer"), new GameTime(TimeSpan.FromMilliseconds(time), TimeSpan.FromMilliseconds(16)), game.story, game.badGuys);
+                GameTime gameTime = new GameTime(TimeSpan.FromMilliseconds(time), TimeSpan.FromMilliseconds(16));
+                PlayerCharacter player = field<PlayerCharacter>(game, "localPlayer");
+                MapCamera camera = field<MapCamera>(game, "camera");
+                CollisionDetections collision = field<CollisionDetections>(game, "collision");
+                Stopwatch stopWatch = field<Stopwatch>(game, "stopWatch");
+                field<GameControl>(game, "gameControl").update(frameWork, game.level, camera, player, gameTime, game.story, game.badGuys);
+                collision.playerCollision(stopWatch, gameTime, game.badGuys, player, game.level, camera, ref frameWork.gameMode);
+                collision.bulletCollision(stopWatch, gameTime, game.badGuys, player, camera, game.level, ref frameWork.gameMode);
+                collision.badGuysBulletsCollision(stopWatch, gameTime, game.badGuys, player, ref frameWork.gameMode);
                 frameWork.lastKeyState = frameWork.keyState;
             }
         }

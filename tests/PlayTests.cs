@@ -131,11 +131,11 @@ namespace Monogame_networking_test.Tests
                 Assert.Equal(10, player.life);
                 Assert.False(game.level.map.rows[3].items[4].hasItem);
 
-                // a clip needs a gun, so it stays on the map without one
-                player.gun = null;
+                int clips = player.gun.clipsLevel;
                 player.sprite.location = cellCentre(11, 3);
                 play(game, 30, Keys.Right);
-                Assert.True(game.level.map.rows[3].items[12].hasItem);
+                Assert.Equal(clips + 1, player.gun.clipsLevel);
+                Assert.False(game.level.map.rows[3].items[12].hasItem);
             }
         }
 

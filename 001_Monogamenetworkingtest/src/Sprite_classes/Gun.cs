@@ -230,6 +230,10 @@ namespace Monogame_networking_test.Sprite_classes
             {
                 sprite.drawSprite(spritebatch, camera, map, tileId);
             }
+            foreach (Bullet bullet in bullets)
+            {
+                bullet.draw(spritebatch, camera, map);
+            }
         }
 
         /// <summary>

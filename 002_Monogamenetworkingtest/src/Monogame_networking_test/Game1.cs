@@ -99,6 +99,8 @@ namespace Monogame_networking_test
 			frameWork.netServer.comInterval = 100;
 			frameWork.netClient.comInterval = 100;
 
+			// The collision checks budget their time against this watch.
+			stopWatch.Start();
 
 			base.Initialize();
 
@@ -186,6 +188,9 @@ namespace Monogame_networking_test
 					break;
 				case GameFramework.mode.game:
 					gameControl.update(frameWork, level, camera, localPlayer, gameTime, story, badGuys);
+					collision.playerCollision(stopWatch, gameTime, badGuys, localPlayer, level, camera, ref frameWork.gameMode);
+					collision.bulletCollision(stopWatch, gameTime, badGuys, localPlayer, camera, level, ref frameWork.gameMode);
+					collision.badGuysBulletsCollision(stopWatch, gameTime, badGuys, localPlayer, ref frameWork.gameMode);
 					editControls.menuHeight = 0;
 					break;
 
@@ -279,6 +284,11 @@ namespace Monogame_networking_test
 						level.draw(spriteBatch, camera, DecorativeAnim.decorationDrawOrder.belowPlayer);
 
 						localPlayer.draw(spriteBatch, camera, map, false);
+						if (localPlayer.hasGun)
+						{
+							localPlayer.gun.draw(spriteBatch, camera, map);
+						}
+						badGuys.draw(spriteBatch, camera, map);
 
 						frameWork.netClient.remotePlayers.draw(spriteBatch, camera, map);
 						frameWork.netServer.drawServerView(spriteBatch, camera, map);

@@ -93,6 +93,11 @@ namespace Monogame_networking_test.Sprite_classes
 
         public bool doHurt(GameTime gameTime, float amount)
         {
+            // Immunity lasts immuneAfterHurt milliseconds from the last hit.
+            if (isImmune && gameTime.TotalGameTime.TotalMilliseconds - lastHurtAt >= immuneAfterHurt)
+            {
+                isImmune = false;
+            }
             if (!isImmune)
             {
                 lastHurtAt = gameTime.TotalGameTime.TotalMilliseconds;

@@ -291,7 +291,7 @@ namespace Monogame_networking_test.Sprite_classes
 
                 for (int y = myRectangle.Top + iRectangle.Y; y <= MathHelper.Clamp(myRectangle.Top + iRectangle.Bottom, myRectangle.Top, myRectangle.Bottom)-1; y++)
                 {
-                    for (int x = myRectangle.Left + iRectangle.X; x <= MathHelper.Clamp(myRectangle.Left + iRectangle.Right, myRectangle.Left, myRectangle.Right); x++)
+                    for (int x = myRectangle.Left + iRectangle.X; x <= MathHelper.Clamp(myRectangle.Left + iRectangle.Right, myRectangle.Left, myRectangle.Right)-1; x++)
                     {
                         if (myPixels[(y) * spritesheet.Width + (x)].A > 0)
                         {

@@ -41,6 +41,14 @@ namespace The_Mining_Colony_21.Framework
             }
             level.update(camera, localPlayer, badGuys, 0);
 
+            // The player's gun fires on Movement.fire and moves its bullets; the bad guys move.
+            if (p1Move.fire && localPlayer.hasGun)
+            {
+                localPlayer.gun.fire(gameTime, localPlayer);
+            }
+            localPlayer.gun.update(level.map, gameTime, localPlayer);
+            badGuys.update(level.map, localPlayer, camera, gameTime);
+
             // Menu and editor switches fire only on the frame the key goes down, not while it is
             // held.
             if (!frameWork.lastKeyState.IsKeyDown(Microsoft.Xna.Framework.Input.Keys.Escape) &&
