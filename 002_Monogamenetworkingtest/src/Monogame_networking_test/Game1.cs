@@ -212,6 +212,19 @@ namespace Monogame_networking_test
 					{
 						Exit();
 					}
+					// A resolution or full screen chosen in the settings goes to the graphics
+					// device and the camera, as Initialize set them at start.
+					if (graphics.PreferredBackBufferWidth != frameWork.resolution.X || graphics.PreferredBackBufferHeight != frameWork.resolution.Y
+						|| graphics.IsFullScreen != frameWork.fullScreen)
+					{
+						graphics.PreferredBackBufferWidth = frameWork.resolution.X;
+						graphics.PreferredBackBufferHeight = frameWork.resolution.Y;
+						graphics.IsFullScreen = frameWork.fullScreen;
+						graphics.ApplyChanges();
+						camera.tilesWide = (graphics.PreferredBackBufferWidth / level.map.tileWidth) + 1;
+						camera.tilesHigh = (graphics.PreferredBackBufferHeight / level.map.tileHeight);
+						camera.drawArea = new Rectangle(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight);
+					}
 					break;
 
 				case GameFramework.mode.levelFinished:
