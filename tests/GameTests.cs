@@ -5,6 +5,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Monogame_networking_test.Framework;
+using Monogame_networking_test.Main_menu;
 using Monogame_networking_test.Map_classes;
 using Monogame_networking_test.Sprite_classes;
 using The_Mining_Colony_21.Framework;
@@ -15,8 +16,7 @@ namespace Monogame_networking_test.Tests
 {
     /// <summary>
     /// Runs Game1 as Program does, in the folder that holds the levels (an X display is needed:
-    /// xvfb-run). One game at a time; they are not disposed, since disposing a game ends the
-    /// process's sound.
+    /// xvfb-run).
     /// </summary>
     [Collection("Game")]
     public class GameTests
@@ -36,18 +36,27 @@ namespace Monogame_networking_test.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
         }
 
+        static Game1 shared;
+
         /// <summary>
-        /// Starts the program on TEST2 and then a level, as Start game does.
+        /// The program, started once for all the tests (an X server holds only so many game
+        /// windows), then a fresh level of TEST2 started as Start game does.
         /// </summary>
         public static Game1 startLevel()
         {
             Directory.SetCurrentDirectory(levelsDir());
-            Game1 game = new Game1();
-            game.RunOneFrame();
-            field<GameFramework>(game, "frameWork").gameMode = GameFramework.mode.levelBriefing;
-            game.RunOneFrame();
-            play(game, 1);
-            return game;
+            if (shared == null)
+            {
+                shared = new Game1();
+                shared.RunOneFrame();
+            }
+            GameFramework frameWork = field<GameFramework>(shared, "frameWork");
+            shared.story.currentLevel = new FileName("", "TEST2");
+            frameWork.controlType = GameFramework.controlTypes.keyboard;
+            frameWork.gameMode = GameFramework.mode.levelBriefing;
+            shared.RunOneFrame();
+            play(shared, 1);
+            return shared;
         }
 
         static double time = 1000;
@@ -78,18 +87,14 @@ namespace Monogame_networking_test.Tests
         [Fact]
         public void StartsWithContentAndTest2Loaded()
         {
-            Directory.SetCurrentDirectory(levelsDir());
-            Game1 game = new Game1();
-            {
-                game.RunOneFrame();
+            Game1 game = startLevel();
 
-                Assert.True(game.contentLoadFinished);
-                Assert.Equal("TEST2", game.story.currentLevel.level);
-                Assert.NotNull(game.level.map.tileSet);
-                Assert.Equal(24, game.level.map.mapWidth);
-                Assert.NotEmpty(game.level.spawnLocations);
-                Assert.Equal(new Point(1024, 768), new Point(game.GraphicsDevice.PresentationParameters.BackBufferWidth, game.GraphicsDevice.PresentationParameters.BackBufferHeight));
-            }
+            Assert.True(game.contentLoadFinished);
+            Assert.Equal("TEST2", game.story.currentLevel.level);
+            Assert.NotNull(game.level.map.tileSet);
+            Assert.Equal(24, game.level.map.mapWidth);
+            Assert.NotEmpty(game.level.spawnLocations);
+            Assert.Equal(new Point(1024, 768), new Point(game.GraphicsDevice.PresentationParameters.BackBufferWidth, game.GraphicsDevice.PresentationParameters.BackBufferHeight));
         }
     }
 }

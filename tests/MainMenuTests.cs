@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Monogame_networking_test.Framework;
@@ -34,6 +35,19 @@ namespace Monogame_networking_test.Tests
             return state;
         }
 
+        /// <summary>
+        /// The shared game with a main menu as new, in mainMenu mode.
+        /// </summary>
+        static Game1 atMainMenu()
+        {
+            Game1 game = startLevel();
+            MainMenu mainMenu = new MainMenu();
+            mainMenu.loadContent(game.Content);
+            typeof(Game1).GetField("mainMenu", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, mainMenu);
+            field<GameFramework>(game, "frameWork").gameMode = GameFramework.mode.mainMenu;
+            return game;
+        }
+
         static string levelsCopy()
         {
             string dir = Path.Combine(Path.GetTempPath(), "levels-" + Path.GetRandomFileName());
@@ -58,14 +72,13 @@ namespace Monogame_networking_test.Tests
         [Fact]
         public void SelectedLevelIsLoadedAndTheNextStartPlaysIt()
         {
-            Game1 game = startLevel();
+            Game1 game = atMainMenu();
             Level other = MainMenu.ReadObjectFromXmlFileAsync(Path.Combine(levelsDir(), "TEST2.lvl"));
             other.playerTemplate.sprite.location = new Vector2(600, 300);
             other.spawnLocations.Clear();
             string dir = levelsCopy();
             MainMenu.SaveObjectToXml(other, Path.Combine(dir, "OTHER.lvl"));
             Directory.SetCurrentDirectory(dir);
-            field<GameFramework>(game, "frameWork").gameMode = GameFramework.mode.mainMenu;
 
             menu(game, Keys.Down, Keys.Down, Keys.Enter);
             int index = field<GameFramework>(game, "frameWork").dirInfo.result.FindIndex(f => f.level == "OTHER");
@@ -84,24 +97,30 @@ namespace Monogame_networking_test.Tests
         [Fact]
         public void ResolutionChoiceReachesGraphicsDeviceAndCamera()
         {
-            Game1 game = startLevel();
-            field<GameFramework>(game, "frameWork").gameMode = GameFramework.mode.mainMenu;
-            menu(game, Keys.Down, Keys.Down, Keys.Down, Keys.Enter, Keys.Enter, Keys.Enter);
-            game.RunOneFrame();
-            Assert.Equal(800, game.GraphicsDevice.PresentationParameters.BackBufferWidth);
-            Assert.Equal(600, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
-            MapCamera camera = field<MapCamera>(game, "camera");
-            Assert.Equal(new Rectangle(0, 0, 800, 600), camera.drawArea);
-            Assert.Equal(13, camera.tilesWide);
-            Assert.Equal(9, camera.tilesHigh);
+            Game1 game = atMainMenu();
+            try
+            {
+                menu(game, Keys.Down, Keys.Down, Keys.Down, Keys.Enter, Keys.Enter, Keys.Enter);
+                game.RunOneFrame();
+                Assert.Equal(800, game.GraphicsDevice.PresentationParameters.BackBufferWidth);
+                Assert.Equal(600, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
+                MapCamera camera = field<MapCamera>(game, "camera");
+                Assert.Equal(new Rectangle(0, 0, 800, 600), camera.drawArea);
+                Assert.Equal(13, camera.tilesWide);
+                Assert.Equal(9, camera.tilesHigh);
+            }
+            finally
+            {
+                field<GameFramework>(game, "frameWork").resolution = new Point(1024, 768);
+                game.RunOneFrame();
+            }
         }
 
         [Fact]
         public void QuitGameAndEscapeAtTheTopLevelQuit()
         {
-            Game1 game = startLevel();
+            Game1 game = atMainMenu();
             GameFramework frameWork = field<GameFramework>(game, "frameWork");
-            frameWork.gameMode = GameFramework.mode.mainMenu;
             menu(game, Enumerable.Repeat(Keys.Down, 6).Append(Keys.Enter).ToArray());
             Assert.Equal(GameFramework.mode.quit, frameWork.gameMode);
 

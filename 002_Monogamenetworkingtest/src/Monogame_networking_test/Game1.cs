@@ -147,6 +147,9 @@ namespace Monogame_networking_test
 			// instance.
 			level = null;
 			mainMenu.loadLevel(levelFile, Content, ref level, camera);
+			// The player and bad guys take the level's templates, so the editor, opened before any
+			// Start game, shows and plays the level's own player.
+			level.initGame(localPlayer, badGuys, camera);
 			mainMenu.infoString = "Level '" + levelFile.level + "' loaded";
 
 			contentLoadFinished = true;

@@ -87,16 +87,16 @@ namespace The_Mining_Colony_21.Edit_classes
                 camera.pan(beginPanPosition, level, editControls.menuHeight * level.map.tileHeight);
                 collision.initCollisionTimers();
             }
-            // navigate runs before the Escape and Tab checks and overwrites lastKeyState at its
-            // end, so those checks compare against this frame's keys.
+            // navigate overwrites its own lastKeyState with this frame's keys, so the Escape and
+            // Tab checks compare against the previous frame's keys that frameWork holds.
             editControls.navigate(Keyboard.GetState(), Mouse.GetState(), game.Window, level, camera, badGuys, localPlayer);
 
-            if (lastKeyState.IsKeyDown(Keys.Escape) == false && frameWork.keyState.IsKeyDown(Keys.Escape))
+            if (frameWork.lastKeyState.IsKeyDown(Keys.Escape) == false && frameWork.keyState.IsKeyDown(Keys.Escape))
             {
                 frameWork.gameMode = GameFramework.mode.mainMenu;
             }
             // Start playing
-            if (lastKeyState.IsKeyDown(Keys.Tab) == false && frameWork.keyState.IsKeyDown(Keys.Tab))
+            if (frameWork.lastKeyState.IsKeyDown(Keys.Tab) == false && frameWork.keyState.IsKeyDown(Keys.Tab))
             {
                 frameWork.gameMode = GameFramework.mode.game;
             }
