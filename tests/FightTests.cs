@@ -1,7 +1,11 @@
+using System;
+using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Monogame_networking_test.Framework;
+using Monogame_networking_test.Map_classes;
 using Monogame_networking_test.Sprite_classes;
+using The_Mining_Colony_21.Sprite_classes;
 using Xunit;
 using static Monogame_networking_test.Tests.GameTests;
 
@@ -55,6 +59,8 @@ namespace Monogame_networking_test.Tests
             play(game, 15);
             Assert.True(badGuy.life <= 0);
             Assert.Contains(badGuy, game.badGuys.badGuys);
+            // a dying bad guy is not killed again
+            Assert.False(badGuy.doHurt(new GameTime(), 1, game.level, player, field<MapCamera>(game, "camera")));
             play(game, 30);
             Assert.Empty(game.badGuys.badGuys);
         }
@@ -87,6 +93,61 @@ namespace Monogame_networking_test.Tests
             Assert.Equal(GameFramework.mode.game, field<GameFramework>(game, "frameWork").gameMode);
             touch(40);
             Assert.Equal(GameFramework.mode.gameOver, field<GameFramework>(game, "frameWork").gameMode);
+        }
+
+        [Fact]
+        public void AFriendlyFireHitOnThePlayerLeavesTheOtherBulletsChecked()
+        {
+            Game1 game = startLevel();
+            PlayerCharacter player = armed(game);
+            player.gun.friendlyFire = true;
+            BadGuyCharacter badGuy = game.badGuys.badGuys[0];
+            player.sprite.location = badGuy.sprite.location + new Vector2(0, 200);
+            player.gun.fire(new GameTime(TimeSpan.FromSeconds(1), TimeSpan.Zero), player);
+            player.gun.fire(new GameTime(TimeSpan.FromSeconds(2), TimeSpan.Zero), player);
+            player.gun.bullets[0].sprite.location = badGuy.sprite.location;
+            player.gun.bullets[1].sprite.location = player.sprite.location;
+
+            GameFramework.mode mode = GameFramework.mode.game;
+            field<CollisionDetections>(game, "collision").bulletCollision(field<Stopwatch>(game, "stopWatch"), new GameTime(TimeSpan.FromSeconds(2), TimeSpan.Zero),
+                game.badGuys, player, field<MapCamera>(game, "camera"), game.level, ref mode);
+            Assert.True(player.gun.bullets[1].hitTarget);
+            Assert.True(badGuy.life < badGuy.startLife);
+        }
+
+        [Fact]
+        public void PixelCollisionFollowsTheDrawnSprites()
+        {
+            Game1 game = startLevel();
+            Sprite player = field<PlayerCharacter>(game, "localPlayer").sprite;
+            Sprite badGuy = game.badGuys.badGuys[0].sprite;
+            player.location = new Vector2(640, 640);
+            player.orientation = badGuy.orientation = 0;
+
+            // turned a quarter by its base heading, the player lies across the bad guy's left edge
+            player.baseHeadingDirection = MathHelper.PiOver2;
+            badGuy.location = player.location + new Vector2(40, 0);
+            Assert.True(player.collisionWith(0, badGuy, 0));
+
+            // a small sprite overlapping the right edge of a larger one
+            player.baseHeadingDirection = 0;
+            Sprite bullet = game.level.gunDefinitions.guns[0].bulletParameters.sprite;
+            bullet.location = player.location + new Vector2(17, 0);
+            Assert.True(player.collisionWith(0, bullet, 0));
+        }
+
+        [Fact]
+        public void FiredBulletSlowsToItsMinimumSpeed()
+        {
+            Game1 game = startLevel();
+            PlayerCharacter player = armed(game);
+            player.gun.bulletParameters.acceleration = -0.5f;
+            player.gun.bulletParameters.minSpeed = 1;
+            player.sprite.location = new Vector2(10 * 64 + 32, 6 * 64 + 32);
+            player.sprite.orientation = 0;
+            play(game, 1, Keys.LeftControl);
+            play(game, 25);
+            Assert.Equal(1, player.gun.bullets[0].speed);
         }
 
         [Fact]

@@ -89,10 +89,14 @@ namespace Monogame_networking_test.Sprite_classes
 
         /// <summary>
         /// Applies damage and returns true only on the hit that takes life to zero or below. A mine
-        /// explodes instead of playing the death sound.
+        /// explodes instead of playing the death sound. An enemy already dead takes no more hits.
         /// </summary>
         public bool doHurt(GameTime gameTime, float amount, Level level, PlayerCharacter player, MapCamera camera)
         {
+            if (life <= 0)
+            {
+                return false;
+            }
             life -= amount;
             if (life <= 0)
             {

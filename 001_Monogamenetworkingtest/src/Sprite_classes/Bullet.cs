@@ -51,6 +51,7 @@ namespace Monogame_networking_test.Sprite_classes
             this.direction.Y = template.direction.Y;
             this.speed = template.speed;
             this.acceleration = template.acceleration;
+            this.minSpeed = template.minSpeed;
             
             this.life = template.life;
             this.startLife = this.life;

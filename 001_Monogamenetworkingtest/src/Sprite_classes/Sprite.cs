@@ -376,7 +376,7 @@ namespace Monogame_networking_test.Sprite_classes
 
             if (boundingBoxExtended().Intersects(opponent.boundingBoxExtended()))
             {
-                Rectangle iR = intersectionRectangleRelR1(boundingBoxExtended(), opponent.boundingBoxExtended());
+                Rectangle iR = intersectionRectangleRelR1(boundingBox(), opponent.boundingBoxExtended());
 
               
                 Rectangle mySpriteRect = getSourceRectangle(myTileId);
@@ -407,14 +407,14 @@ namespace Monogame_networking_test.Sprite_classes
 
                                 //get rotated location
                                 //from that, the distance from opponent's center
-                                inRectLocation = rotateSpriteVector(inRectLocation, spriteCenterOffset, orientation);
+                                inRectLocation = rotateSpriteVector(inRectLocation, spriteCenterOffset, orientation + baseHeadingDirection);
                                 // Converts the rotated point to a row relative to the opponent's
                                 // top edge.
                                 int testY = (int)(location.Y - spriteHeight / 2 + (inRectLocation.Y - opponent.location.Y + opponent.spriteHeight / 2));
 
-                                // Early row rejection before the inverse rotation; strict bounds
-                                // skip row 0.
-                                if (testY + oSpriteRect.Top > oSpriteRect.Top && testY + oSpriteRect.Top < oSpriteRect.Bottom)
+                                // Early row rejection before the inverse rotation: rows further
+                                // from the opponent's centre than half its extended box are out.
+                                if (Math.Abs(testY - opponent.spriteHeight / 2) < opponent.boundingBoxExtended().Height / 2)
                                 {
 
 

@@ -140,9 +140,9 @@ namespace Monogame_networking_test.Sprite_classes
             bool visible = false;
             Point screenPos = camera.screenXYFromMapPos(map, location);
 
-            if (screenPos.X > camera.drawArea.Left - (spriteWidth-margin.X) && screenPos.X < camera.drawArea.Right + (spriteWidth + margin.X))
+            if (screenPos.X > camera.drawArea.Left - (spriteWidth+margin.X) && screenPos.X < camera.drawArea.Right + (spriteWidth + margin.X))
             {
-                if (screenPos.Y > camera.drawArea.Top - (spriteHeight - margin.Y) && screenPos.Y < camera.drawArea.Bottom + (spriteHeight + margin.Y))
+                if (screenPos.Y > camera.drawArea.Top - (spriteHeight + margin.Y) && screenPos.Y < camera.drawArea.Bottom + (spriteHeight + margin.Y))
                 {
                     visible = true;
                 }
@@ -284,7 +284,7 @@ namespace Monogame_networking_test.Sprite_classes
 
             if (boundingBoxExtended().Intersects(opponent.boundingBoxExtended()))
             {
-                Rectangle iRectangle = intersectionRectangleRelR1(boundingBoxExtended(), opponent.boundingBoxExtended());
+                Rectangle iRectangle = intersectionRectangleRelR1(boundingBox(), opponent.boundingBoxExtended());
                 Rectangle myRectangle = getSourceRectangle(myTileId);
                 Rectangle opponentRectangle = opponent.getSourceRectangle(opponentTileId);
                 Color[] opponentPixels = opponent.myPixels;
@@ -299,11 +299,11 @@ namespace Monogame_networking_test.Sprite_classes
                             Vector2 pos1 = new Vector2(x - myRectangle.Left, y - myRectangle.Top);
                             Vector2 posOffset1 = new Vector2(spriteWidth / 2, spriteHeight / 2);
                             //rotate the pixel coordinates by the orientation of the sprite's texture
-                            pos1 = rotateSpriteVector(pos1, posOffset1, orientation);
+                            pos1 = rotateSpriteVector(pos1, posOffset1, orientation+baseHeadingDirection);
 
                             //upper left of bounding box updated for orientation
                             int newTest1Y = (int)(location.Y - spriteHeight / 2 + (pos1.Y - opponent.location.Y + opponent.spriteHeight / 2));
-                            if (newTest1Y + opponentRectangle.Top > opponentRectangle.Top && newTest1Y + opponentRectangle.Top < opponentRectangle.Bottom)
+                            if (Math.Abs(newTest1Y - opponent.spriteHeight / 2) < opponent.boundingBoxExtended().Height / 2)
                             {
                                 //will have to subtract 1 from sprite width to account for even radius (drawing is from the center)
                                 int newTest1X = (int)(location.X - spriteWidth / 2 + (pos1.X - opponent.location.X + opponent.spriteWidth / 2));

@@ -20,6 +20,7 @@ namespace The_Mining_Colony_21.Sprite_classes
         /// </summary>
         private int nextBullet = -1;
         private int nextBaddieBullet = -1;
+        private int nextBaddie = -1;    // the one cursor that runs forward: -1 starts at the first baddie
         private int nextBadGuy = -1;
 
         /// <summary>
@@ -54,6 +55,7 @@ namespace The_Mining_Colony_21.Sprite_classes
             nextBullet = -1;
             nextBaddieBullet = -1;
             nextBadGuy = -1;
+            nextBaddie = -1;
         }
 
         //###################################### check collision of player with bullets or enemies ######################
@@ -67,7 +69,7 @@ namespace The_Mining_Colony_21.Sprite_classes
             // Baddies are scanned from the highest index down; endAt is either the last baddie or
             // the saved resume point.
             int endAt;
-            if (nextBadColl == -1)
+            if (nextBadColl == -1 || nextBadColl > badGuys.badGuys.Count - 1)
             {
                 endAt = badGuys.badGuys.Count - 1;
             }
@@ -132,7 +134,13 @@ namespace The_Mining_Colony_21.Sprite_classes
                 // are left as they were.
                 if (player.gun.bullets.Count > 0 && badGuys.badGuys.Count > 0)
                 {
-                        for (int i = player.gun.bullets.Count - 1; i >= 0; i--)
+                        // The scan resumes at the saved bullet, or at the last one still there.
+                        int firstBullet = player.gun.bullets.Count - 1;
+                        if (nextBullet != -1 && nextBullet < firstBullet)
+                        {
+                            firstBullet = nextBullet;
+                        }
+                        for (int i = firstBullet; i >= 0; i--)
                         {
                             // check for budget overrun
                             if (stopWatch.ElapsedMilliseconds - lastTime > bulletBudget)
@@ -145,7 +153,7 @@ namespace The_Mining_Colony_21.Sprite_classes
                             // The inner scan resumes at nextBadGuy if the previous bullet ran out
                             // of time partway through the baddie list.
                             int firstBadGuy;
-                            if (nextBadGuy == -1)
+                            if (nextBadGuy == -1 || nextBadGuy > badGuys.badGuys.Count - 1)
                             {
                                 firstBadGuy = badGuys.badGuys.Count - 1;
                             }
@@ -190,7 +198,9 @@ namespace The_Mining_Colony_21.Sprite_classes
                                         }
 
                                         // A bullet stops at the first baddie it touches, so one
-                                        // bullet never damages two baddies in the same pass.
+                                        // bullet never damages two baddies in the same pass; the
+                                        // next bullet scans all baddies again.
+                                        nextBadGuy = -1;
                                         break;
                                     }
                                 }
@@ -217,10 +227,6 @@ namespace The_Mining_Colony_21.Sprite_classes
                                             gameMode = GameFramework.mode.gameOver;
                                         }
                                     }
-
-                                    // Leaves the bullet loop entirely, so bullets at lower indices
-                                    // are not checked this call.
-                                    break;
                                 }
                             }
 
@@ -238,22 +244,33 @@ namespace The_Mining_Colony_21.Sprite_classes
             // baddie.
             long lastTime = stopWatch.ElapsedMilliseconds;
 
-            // baddie's bullets vs player
-            foreach (BadGuyCharacter badie in badGuys.badGuys)
+            // baddie's bullets vs player, resuming at the baddie and bullet where the budget last
+            // ran out
+            int firstBaddie = 0;
+            if (nextBaddie != -1 && nextBaddie < badGuys.badGuys.Count)
             {
+                firstBaddie = nextBaddie;
+            }
+            for (int b = firstBaddie; b < badGuys.badGuys.Count; b++)
+            {
+                BadGuyCharacter badie = badGuys.badGuys[b];
                 if (badie.hasGun)
                 {
                     if (badie.gun.bullets.Count > 0)
                     {
-                        for (int i = badie.gun.bullets.Count - 1; i >= 0; i--)
+                        int firstBullet = badie.gun.bullets.Count - 1;
+                        if (b == nextBaddie && nextBaddieBullet != -1 && nextBaddieBullet < firstBullet)
+                        {
+                            firstBullet = nextBaddieBullet;
+                        }
+                        for (int i = firstBullet; i >= 0; i--)
                         {
                             // check for budget overrun
                             if (stopWatch.ElapsedMilliseconds - lastTime > baddieBulletBudget)
                             {
-                                // The saved index is not read back by this method, which always
-                                // starts each gun at its last bullet.
+                                nextBaddie = b;
                                 nextBaddieBullet = i;
-                                break;
+                                return;
                             }
 
                             // baddie's gun vs player
@@ -278,10 +295,11 @@ namespace The_Mining_Colony_21.Sprite_classes
                             }
                         }
 
-                        // Runs after each baddie's bullet loop, even one cut short by the budget.
+                        // Runs after each baddie's bullet loop that the budget did not cut short.
                         nextBaddieBullet = -1; // done last time
                     }
                 }
+                nextBaddie = -1; // done last time
             }
         }
 
