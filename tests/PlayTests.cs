@@ -77,6 +77,12 @@ namespace Monogame_networking_test.Tests
                 play(game, 10, Keys.Down);
                 walked = player.sprite.location - start;
                 Assert.True(Vector2.Dot(walked, heading) < -0.99f * walked.Length());
+
+                // released, the player comes to a stop
+                play(game, 2);
+                start = player.sprite.location;
+                play(game, 5);
+                Assert.Equal(start, player.sprite.location);
             }
         }
 
@@ -125,11 +131,24 @@ namespace Monogame_networking_test.Tests
                 Assert.Equal(100, player.backPack.credits);
                 Assert.False(game.level.map.rows[3].items[8].hasItem);
 
+                // at full life the health stays on the map
+                player.sprite.location = cellCentre(3, 3);
+                play(game, 30, Keys.Right);
+                Assert.True(game.level.map.rows[3].items[4].hasItem);
+
                 player.life = 5;
                 player.sprite.location = cellCentre(3, 3);
                 play(game, 30, Keys.Right);
                 Assert.Equal(10, player.life);
                 Assert.False(game.level.map.rows[3].items[4].hasItem);
+
+                // with no pickup sound the armour is still taken once and leaves the map
+                player.sndPickupItem = null;
+                player.backPack.armourLevel = 0;
+                player.sprite.location = cellCentre(5, 3);
+                play(game, 30, Keys.Right);
+                Assert.Equal(10, player.backPack.armourLevel);
+                Assert.False(game.level.map.rows[3].items[6].hasItem);
 
                 int clips = player.gun.clipsLevel;
                 player.sprite.location = cellCentre(11, 3);

@@ -172,13 +172,13 @@ namespace Monogame_networking_test.Map_classes
 
         }
         /// <summary>
-        /// Places the player scrollBorder pixels in from the top-left corner; this is not clamped
-        /// to the map.
+        /// Places the player scrollBorder pixels in from the top-left corner, but never left of or
+        /// above the map.
         /// </summary>
         public void centerOnPlayer(PlayerCharacter player)
         {
-            camLocation.X = player.sprite.location.X - scrollBorder;
-            camLocation.Y = player.sprite.location.Y - scrollBorder;
+            camLocation.X = MathHelper.Max(player.sprite.location.X - scrollBorder, 0f);
+            camLocation.Y = MathHelper.Max(player.sprite.location.Y - scrollBorder, 0f);
         }
         public void pan(KeyboardState ks, float speedModifier,Level level,int menuPixelHeight)
         {

@@ -187,8 +187,7 @@ namespace Monogame_networking_test.Sprite_classes
                     sprite.location = sprite.location + sprite.moveDir;
                 }
 
-                // X is clamped to the left edge of the last tile column, but Y is allowed up to
-                // the full map height, so the two clamps differ by one tile.
+                // X and Y are clamped to the edge of the last tile column and row.
                 if (sprite.location.X < 0)
                 {
                     sprite.location.X = 0;
@@ -202,9 +201,9 @@ namespace Monogame_networking_test.Sprite_classes
                 {
                     sprite.location.Y = 0;
                 }
-                else if (sprite.location.Y > map.mapHeight * map.tileHeight)
+                else if (sprite.location.Y > (map.mapHeight-1) * map.tileHeight)
                 {
-                    sprite.location.Y = map.mapHeight * map.tileHeight;
+                    sprite.location.Y = (map.mapHeight-1) * map.tileHeight;
                 }
 
                 // moveDir is zero only when speedModifier is zero; the heading then falls back to
@@ -234,8 +233,13 @@ namespace Monogame_networking_test.Sprite_classes
                 animate(s);
 
                 // A speedModifier below 2 counts as walking and 2 or more as running; only one
-                // loop plays at a time.
-                if(speedModifier < 2)
+                // loop plays at a time, and none while standing.
+                if (moveVector.Length() == 0)
+                {
+                    sndWalkInstance.Pause();
+                    sndRunInstance.Pause();
+                }
+                else if(speedModifier < 2)
                 {
                     sndRunInstance.Pause();
                     sndWalkInstance.Play();
@@ -389,9 +393,9 @@ namespace Monogame_networking_test.Sprite_classes
                 {
                     sprite.location.Y = 0;
                 }
-                else if (sprite.location.Y > map.mapHeight * map.tileHeight)
+                else if (sprite.location.Y > (map.mapHeight - 1) * map.tileHeight)
                 {
-                    sprite.location.Y = map.mapHeight * map.tileHeight;
+                    sprite.location.Y = (map.mapHeight - 1) * map.tileHeight;
                 }
             }
 

@@ -341,32 +341,32 @@ namespace Monogame_networking_test.Sprite_classes
                     life = startLife;
                 if (sndPickupItem != null)
                     sndPickupItem.Play();
-                else
+            }
+            else
+            {
+                // At full life a carryable pack goes into the backpack; any other stays on the map.
+                if (mapCell.item.canCarryInBackpack)
                 {
-                    if (mapCell.item.canCarryInBackpack)
-                    {
-                        backPack.healthPacks++;
+                    backPack.healthPacks++;
 
-                        if (sndPickupItem != null)
-                            sndPickupItem.Play();
-                        else
-                            pickedUp = false;
-                    }
+                    if (sndPickupItem != null)
+                        sndPickupItem.Play();
                 }
+                else
+                    pickedUp = false;
             }
             return pickedUp;
         }
 
         public bool pickupArmour(MapCell mapCell)
         {
-            bool pickedUp = true;
+            bool pickedUp = false;
             if (backPack.armourLevel < startLife)
             {
                 backPack.armourLevel = startLife;
+                pickedUp = true;
                 if (sndPickupItem != null)
                     sndPickupItem.Play();
-                else
-                    pickedUp = false;
             }
             return pickedUp;
         }
@@ -425,19 +425,18 @@ namespace Monogame_networking_test.Sprite_classes
                         gun.clipsLevel = gun.maxClips;
                     if (sndPickupItem != null)
                         sndPickupItem.Play();
-                    else
+                }
+                else
+                {
+                    // With full clips a carryable clip goes into the backpack; any other stays.
+                    if (mapCell.item.canCarryInBackpack)
                     {
-                        if (mapCell.item.canCarryInBackpack)
-                        {
-                            backPack.clips++;
-                            if (sndPickupItem != null)
-                                sndPickupItem.Play();
-                            else
-                                pickedUp = false;
-                        }
-                        else
-                            pickedUp = false;
+                        backPack.clips++;
+                        if (sndPickupItem != null)
+                            sndPickupItem.Play();
                     }
+                    else
+                        pickedUp = false;
                 }
             }
             return pickedUp;
@@ -460,8 +459,6 @@ namespace Monogame_networking_test.Sprite_classes
                     pickedUp = true;
                     if (sndPickupItem != null)
                         sndPickupItem.Play();
-                    else
-                        pickedUp = false;
                 }
                 else
                     pickedUp = false;

@@ -39,8 +39,12 @@ namespace The_Mining_Colony_21.Sprite_classes
 
             newMovement.fire = (mouseState.LeftButton == ButtonState.Pressed);
             
-           // The turn comes from the mouse delta since the previous call; the first call compares
-           // against a default MouseState.
+           // The turn comes from the mouse delta since the previous call; the first call, with no
+           // previous state, turns by nothing.
+           if (lastMouseState == new MouseState())
+           {
+               lastMouseState = mouseState;
+           }
            var currentX = mouseState.X - lastMouseState.X;
            newMovement.turn = currentX * mouseScale;
 
@@ -106,6 +110,16 @@ namespace The_Mining_Colony_21.Sprite_classes
                     speed -= accelerationWalk;
 
                     if (speed < 0.0f)                           
+                    {
+                        speed = 0.0f;
+                    }
+                }
+                // decelerate backward
+                else if (speed < 0)
+                {
+                    speed += accelerationWalk;
+
+                    if (speed > 0.0f)
                     {
                         speed = 0.0f;
                     }
