@@ -140,6 +140,11 @@ namespace Monogame_networking_test.Tests
             Assert.Equal(spawns, game.level.spawnLocations.Count);
             Assert.Equal(badGuys, game.badGuys.badGuys.Count);
 
+            // an empty slot of the menu places nothing
+            click(6 * 64 + 10, menuTop + 10);
+            click(400, 300);
+            Assert.Equal(spawns, game.level.spawnLocations.Count);
+
             // column 0 is the player: a click moves its start
             click(10, menuTop + 10);
             click(200, 150);

@@ -341,10 +341,12 @@ namespace Monogame_networking_test.Main_menu
                     // found since the last frame appear only from the next frame's input.
                     serversMenu.items.Clear();
                     serversMenu.items.Add("Back");
+                    serversMenu.tags.Clear();
+                    serversMenu.tags.Add("");
                     if (frameWork.netClient.serversFound.Count > 0)
                     {
                         // Each label shows name then address. The address string alone is also
-                        // added to tags for connecting.
+                        // added to tags for connecting, at the same index as its label.
                         foreach ((System.Net.IPAddress, string) server in frameWork.netClient.serversFound)
                         {
                             serversMenu.items.Add(server.Item2 + " " + server.Item1?.ToString());

@@ -365,7 +365,7 @@ namespace Monogame_networking_test.Map_classes
 
                                 if (gameMode == GameFramework.mode.edit)
                                 {
-                            if ((_cell.item.switchable.targets.Count > 0 && _cell.item.switchable.targets[0] == 999999))
+                            if ((_cell.item.switchable.targets != null) && (_cell.item.switchable.targets.Count > 0 && _cell.item.switchable.targets[0] == 999999))
                                     { 
                                         spriteBatch.DrawString(spriteFont, "To level " + _cell.item.switchable.nextLevelName, new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+20), Color.Wheat);
                                     }
@@ -376,6 +376,7 @@ namespace Monogame_networking_test.Map_classes
                 }
             }
         }
+        Texture2D texture;
         /// <summary>
         /// Draws the whole map scaled to 8x8 squares, centred on screenPos, with a one-square green
         /// frame and a red dot for the player.
@@ -390,10 +391,12 @@ namespace Monogame_networking_test.Map_classes
             screenPos.X = (int)(screenPos.X - mapWidth * squareWidth / 2f);
             screenPos.Y = (int)(screenPos.Y - mapHeight * squareHeight / 2f);
 
-            // A 1x1 texture is made on every call to tint as solid blocks.
-            Texture2D texture = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
-            int[] colors = new int[] { 0x00ffffff };
-            texture.SetData<int>(colors, 0, texture.Width * texture.Height);
+            // An opaque white 1x1 texture, made on the first call, is tinted as solid blocks.
+            if (texture == null)
+            {
+                texture = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
+                texture.SetData(new[] { Color.White });
+            }
 
             Color edgeColor = Color.LawnGreen;
             

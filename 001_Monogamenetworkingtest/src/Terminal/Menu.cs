@@ -54,16 +54,18 @@ namespace Monogame_networking_test.Terminal {
             }
             return items[selectedItem];
         }
+        Texture2D rect;
         public void draw(SpriteBatch spriteBatch, GraphicsDevice graphicsDevice) {
             spriteBatch.DrawString(titleFont, title, new Vector2(pos.X, pos.Y), textColor);
             for (int i = 0; i <= items.Count - 1; i++) {
                 spriteBatch.DrawString(menuFont, items[i], new Vector2(pos.X + 10, pos.Y + 50 + i * 30), textColor);
             }
-            // A 1x1 texture is made on every draw call and tinted red through the color argument
-            // to draw the selection marker.
-            Texture2D rect = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
-            int[] data = { 0x00FFFFFF };
-            rect.SetData(data, 0, rect.Width * rect.Height);
+            // An opaque white 1x1 texture, made on the first draw call, is tinted red through the
+            // color argument to draw the selection marker.
+            if (rect == null) {
+                rect = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
+                rect.SetData(new[] { Color.White });
+            }
             Color color = Color.Red;
             spriteBatch.Draw(rect, new Rectangle(pos.X - 15, pos.Y + 55 + (selectedItem * 30), 10, 10), new Rectangle(0, 0, 1, 1), color);
         }
@@ -97,9 +99,10 @@ namespace Monogame_networking_test.Terminal {
                     spriteBatch.DrawString(menuFont, "My Documents\\" + fileItems[i].level, new Vector2(pos.X + 10, pos.Y + 50 + i * 30), textColor);
                 }
             }
-            Texture2D rect = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
-            int[] data = { 0x00FFFFFF };
-            rect.SetData(data, 0, rect.Width * rect.Height);
+            if (rect == null) {
+                rect = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
+                rect.SetData(new[] { Color.White });
+            }
             Color color = Color.Red;
             spriteBatch.Draw(rect, new Rectangle(pos.X - 15, pos.Y + 55 + (selectedItem * 30), 10, 10), new Rectangle(0, 0, 1, 1), color);
         }

@@ -47,8 +47,8 @@ namespace Monogame_networking_test.Terminal {
             else if (keyState.IsKeyDown(Keys.Right) && !lastKeyState.IsKeyDown(Keys.Right)) {
                 selectedItem++;
             }
-            // The clamp also sets the arrow state; a single-item list counts as first, so only the
-            // right arrow shows.
+            // The clamp also sets the arrow state; a single-item list counts as first, and draw
+            // shows no arrow for it.
             if (selectedItem <= 0) {
                 selectedItem = 0;
                 itemPos = itemPosition.first;
@@ -92,7 +92,9 @@ namespace Monogame_networking_test.Terminal {
                 case itemPosition.first:
                     // Arrow origin is its centre, so these offsets position the arrow's middle,
                     // flipped for the left side.
-                    spriteBatch.Draw(items.arrow, new Rectangle(pos.X + 683, pos.Y + 190, items.arrow.Width, items.arrow.Height), new Rectangle(0, 0, items.arrow.Width, items.arrow.Height), weaponShopColor, 0.0f, new Vector2(items.arrow.Width / 2, items.arrow.Height / 2), SpriteEffects.None, 0.0f);
+                    if (items.items.Count > 1) {
+                        spriteBatch.Draw(items.arrow, new Rectangle(pos.X + 683, pos.Y + 190, items.arrow.Width, items.arrow.Height), new Rectangle(0, 0, items.arrow.Width, items.arrow.Height), weaponShopColor, 0.0f, new Vector2(items.arrow.Width / 2, items.arrow.Height / 2), SpriteEffects.None, 0.0f);
+                    }
                     break;
                 case itemPosition.middle:
                     spriteBatch.Draw(items.arrow, new Rectangle(pos.X - 21, pos.Y + 190, items.arrow.Width, items.arrow.Height), new Rectangle(0, 0, items.arrow.Width, items.arrow.Height), weaponShopColor, 0.0f, new Vector2(items.arrow.Width / 2, items.arrow.Height / 2), SpriteEffects.FlipHorizontally, 0.0f);

@@ -466,7 +466,7 @@ namespace Monogame_networking_test.Main_menu
                 // result.
                 level = ReadObjectFromXmlFileAsync(filename);
 
-                StreamReader reader = new StreamReader(filename);
+                using StreamReader reader = new StreamReader(filename);
                 XmlSerializer ser2 = new XmlSerializer(level.GetType());
                 level = (Level)ser2.Deserialize(reader);
                 reader.Close();
@@ -500,7 +500,7 @@ namespace Monogame_networking_test.Main_menu
         {
             Level level = new Level();
             XmlSerializer ser2 = new XmlSerializer(typeof(Level));
-            StreamReader reader = new StreamReader(filename);
+            using StreamReader reader = new StreamReader(filename);
             level = (Level)ser2.Deserialize(reader);
             reader.Close();
             return level;
@@ -509,9 +509,9 @@ namespace Monogame_networking_test.Main_menu
         // Save a class to an XML filename.
         public static void SaveObjectToXml(Level objectToSave, string filename)
         {
-            // Overwrites filename if it exists. The writer is not closed if Serialize throws.
+            // Overwrites filename if it exists. The writer is closed even if Serialize throws.
             XmlSerializer ser = new XmlSerializer(typeof(Level));
-            StreamWriter sw = new StreamWriter(filename);
+            using StreamWriter sw = new StreamWriter(filename);
             ser.Serialize(sw, objectToSave);
             sw.Close();
         }

@@ -122,6 +122,8 @@ namespace The_Mining_Colony_21.Edit_classes
             // Change menu state
             if (keyState.IsKeyDown(Keys.Space) && !(lastKeyState.IsKeyDown(Keys.Space)))
             {
+                // Each palette starts at its first row, since the sheets differ in size.
+                menuStartTile = 0;
                 if (menuState == menuStateEnum.tiles)
                 {
                     menuState = menuStateEnum.characters;
@@ -315,13 +317,16 @@ namespace The_Mining_Colony_21.Edit_classes
                         else
                         {
                             fileName.level = newName;
+                            fileName.path = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
                         }
                         // The level is saved through an XML serializer. Serializer errors are
-                        // written to debug output, and the flags are cleared either way.
-                        MainMenu.SaveObjectToXml(level, fileName.fileName);
-                        window.Title = "Level saved as: " + fileName.nameWithPath;
+                        // written to debug output and the window title, and the flags are cleared
+                        // either way.
+                        string savedAs = System.IO.Path.Combine(fileName.path ?? "", fileName.fileName);
+                        MainMenu.SaveObjectToXml(level, savedAs);
+                        window.Title = "Level saved as: " + savedAs;
                     }
-                    catch (InvalidOperationException ie) { Debug.Write(ie.Message); Debug.Write(ie.InnerException.ToString()); }
+                    catch (InvalidOperationException ie) { Debug.Write(ie.Message); Debug.Write(ie.InnerException?.ToString()); window.Title = "Level not saved: " + ie.Message; }
                     isSaving = false;
                     isExporting = false;
                 }
@@ -361,14 +366,18 @@ namespace The_Mining_Colony_21.Edit_classes
             lastMenuState = menuState;
         }
 
+        private Texture2D texture;
         /// <summary>
         /// Draws the palette strip, prompts and help on top of the level. Screen rows from
         /// tilesHigh - menuHeight down belong to the menu.
         /// </summary>
         public void draw(GraphicsDeviceManager graphics, GraphicsDevice graphicsDevice, SpriteBatch spriteBatch, MapCamera camera, Level level, GameStory story)
         {
-            // A 1×1 texture is created on every draw call and tinted to draw solid bars.
-            Texture2D texture = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
+            // A 1×1 texture, created on the first draw call, is tinted to draw solid bars.
+            if (texture == null)
+            {
+                texture = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
+            }
             int[] pixel = { 0xFFFFFF };
             texture.SetData(pixel, 0, texture.Width * texture.Height);
             // Draw border for menu
@@ -817,8 +826,8 @@ namespace The_Mining_Colony_21.Edit_classes
             }
             else
             {
-                //place badguy with left click
-                if (this.newCharacterId >= 0)
+                //place badguy with left click; an empty slot of the menu places nothing
+                if (this.newCharacterId >= 0 && this.newCharacterId < level.badGuyTemplates.Count)
                 {
                     BadGuyCharacter badGuy1 = level.badGuyTemplates[newCharacterId];
                     SpawnLocation spawnLocation = new SpawnLocation();
@@ -846,7 +855,7 @@ namespace The_Mining_Colony_21.Edit_classes
                     badGuys.spawn(spawnLocation.location, badGuy1, false);
                 }
                 //place player-character
-                else
+                else if (this.newCharacterId < 0)
                 {
                     // Both the level's player template and the live player move, so the start
                     // position is saved and also visible right away.

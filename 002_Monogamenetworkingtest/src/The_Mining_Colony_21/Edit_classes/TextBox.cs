@@ -55,12 +55,15 @@ namespace The_Mining_Colony_21.Edit_classes
                 return textBuffer;
             }
         }
+        Texture2D whitePixel;
         public void draw(SpriteBatch spriteBatch,GraphicsDevice graphicsDevice, SpriteFont spriteFont, Level level, MapCamera camera, int menuHeight, bool isSaving, bool isEnteringNextLevel)
         {
-
-            Texture2D whitePixel = new Texture2D(graphicsDevice, 1, 1);
-            int[] textureData = { 16777215 };
-            whitePixel.SetData(textureData, 0, whitePixel.Width * whitePixel.Height);
+            // The opaque white pixel is made on the first draw and kept.
+            if (whitePixel == null)
+            {
+                whitePixel = new Texture2D(graphicsDevice, 1, 1);
+                whitePixel.SetData(new[] { Color.White });
+            }
 
             // The box top sits 20 px above the menu, e.g. tilesHigh 20, menuHeight 3, tileHeight
             // 32 gives (20-3)*32-20 = 524.
