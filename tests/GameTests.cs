@@ -96,5 +96,25 @@ namespace Monogame_networking_test.Tests
             Assert.NotEmpty(game.level.spawnLocations);
             Assert.Equal(new Point(1024, 768), new Point(game.GraphicsDevice.PresentationParameters.BackBufferWidth, game.GraphicsDevice.PresentationParameters.BackBufferHeight));
         }
+
+        [Fact]
+        public void ServerRespawnsALoadSpawnOnceItsBadGuyIsGone()
+        {
+            Game1 game = startLevel();
+            NetworkingServer server = field<GameFramework>(game, "frameWork").netServer;
+            server.loadLevel(game.Content, field<MainMenu>(game, "mainMenu"));
+            BadGuys badGuys = field<BadGuys>(server, "serverBadGuys");
+            server.level.spawnLocations[0].respawnTimes = 2;
+            for (int i = 0; i < 5; i++)
+            {
+                server.update(new KeyboardState(), new KeyboardState(), new GameTime());
+            }
+            Assert.Single(badGuys.badGuys);
+
+            badGuys.badGuys.Clear();
+            server.update(new KeyboardState(), new KeyboardState(), new GameTime());
+            Assert.Single(badGuys.badGuys);
+            Assert.Equal(1, server.level.spawnLocations[0].respawnTimes);
+        }
     }
 }

@@ -130,12 +130,12 @@ namespace Monogame_networking_test
             // A one-byte zero default means a frame with no Data message fails the type-1 check in
             // update.
             byte[] data = new byte[1]; // empty area
-            while ((message = server.ReadMessage()) != null)
+            // One message is read per call; the rest stay queued for the next frames, so no Data
+            // message overwrites another.
+            if ((message = server.ReadMessage()) != null)
             {
                 switch (message.MessageType)
                 {
-                    // Only the last Data message of a frame survives, because each one overwrites
-                    // data and senderIP.
                     case NetIncomingMessageType.Data:
                         // handle custom messages
                         data =  message.ReadBytes(message.LengthBytes);

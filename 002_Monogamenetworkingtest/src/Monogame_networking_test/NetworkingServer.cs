@@ -169,9 +169,10 @@ namespace Monogame_networking_test
 				// spawn a new bad guy if it is time to
 				foreach (SpawnLocation entry in level.spawnLocations)
 				{
-					// Any entry with respawns left spawns one bad guy per frame until its count
-					// reaches zero.
-					if (entry.respawnTimes > 0)
+					// A load-triggered entry with respawns left spawns again once its last bad guy,
+					// the one whose first waypoint is the entry's location, is gone.
+					if (entry.respawnTimes > 0 && entry.trigger == SpawnLocation.spawnTriggers.load
+						&& !serverBadGuys.badGuys.Exists(badGuy => badGuy.wayPoints[0] == entry.location))
 					{
 						serverBadGuys.spawn(entry, level.badGuyTemplates);
 						entry.respawnTimes -= 1;
