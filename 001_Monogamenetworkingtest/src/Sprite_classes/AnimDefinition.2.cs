@@ -1,6 +1,6 @@
 namespace Monogame_networking_test.Sprite_classes
 {
-    public class AnimDefinition
+    public class AnimDefinition2
     {
         public int startFrame;
         public int endFrame;
@@ -8,7 +8,7 @@ namespace Monogame_networking_test.Sprite_classes
         public double currentAnimPosition;
         public double animSpeed;
 
-        public AnimDefinition(int startFrame, int endFrame, double animSpeed)
+        public AnimDefinition2(int startFrame, int endFrame, double animSpeed)
         {
             this.startFrame = startFrame;
             this.endFrame = endFrame;
@@ -16,7 +16,7 @@ namespace Monogame_networking_test.Sprite_classes
             currentAnimPosition = startFrame;
         }
 
-        public AnimDefinition()
+        public AnimDefinition2()
         {
         }
         /// <summary>
