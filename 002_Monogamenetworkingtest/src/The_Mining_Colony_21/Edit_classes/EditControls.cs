@@ -123,7 +123,6 @@ namespace The_Mining_Colony_21.Edit_classes
             if (keyState.IsKeyDown(Keys.Space) && !(lastKeyState.IsKeyDown(Keys.Space)))
             {
                 // Each palette starts at its first row, since the sheets differ in size.
-                menuStartTile = 0;
                 if (menuState == menuStateEnum.tiles)
                 {
                     menuState = menuStateEnum.characters;
@@ -131,10 +130,12 @@ namespace The_Mining_Colony_21.Edit_classes
                 else if (menuState == menuStateEnum.characters)
                 {
                     menuState = menuStateEnum.mapItems;
+                    menuStartTile = 0;
                 }
                 else if (menuState == menuStateEnum.mapItems)
                 {
                     menuState = menuStateEnum.tiles;
+                    menuStartTile = 0;
                 }
             }
 
