@@ -73,7 +73,7 @@ namespace Monogame_networking_test.Tests
         public void SelectedLevelIsLoadedAndTheNextStartPlaysIt()
         {
             Game1 game = atMainMenu();
-            Level other = MainMenu.ReadObjectFromXmlFileAsync(Path.Combine(levelsDir(), "TEST2.lvl"));
+            Level other = MainMenu.ReadObjectFromXmlFile(Path.Combine(levelsDir(), "TEST2.lvl"));
             other.playerTemplate.sprite.location = new Vector2(600, 300);
             other.spawnLocations.Clear();
             string dir = levelsCopy();

@@ -261,14 +261,14 @@ namespace Monogame_networking_test
 				Color.Black);
 
 			// Found servers are listed from y 40 downward, 14 pixels apart.
-			int i = 40;
+			int y = 40;
 			foreach (var entry in serversFound)
 			{
 				spriteBatch.DrawString(infoFont,
 					">   Client: Server found - " + entry.addr.ToString() + " " + entry.name,
-					new Vector2(10, i),
+					new Vector2(10, y),
 					Color.Black);
-				i += 14;
+				y += 14;
 
 
 			}

@@ -331,16 +331,16 @@ namespace Monogame_networking_test
 
 			if ((serverActive) & (frameWork.gameMode==GameFramework.mode.mainMenu))
 			{
-				string yy = "s";
+				string plural = "s";
 				// Plural suffix: "1 client", but "0 clients" and "2 clients".
 				if (server.ConnectionsCount == 1)
 				{
-					yy="";
+					plural="";
 				}
 
 
 				spriteBatch.DrawString(infoFont, 
-					">   Server active, " + server.ConnectionsCount.ToString() + " client" + yy + " connected",
+					">   Server active, " + server.ConnectionsCount.ToString() + " client" + plural + " connected",
 					new Vector2(10, frameWork.resolution.Y - 30), Color.White);
 			}
 

@@ -150,7 +150,7 @@ namespace Monogame_networking_test.Main_menu
                 if (musicVolume > 1) { musicVolume = 1; }
                 menuMusicInstance.Volume = musicVolume;
             }
-            FileName l;
+            FileName chosenLevel;
             switch (menuState)
             {
                 case mainMenuState.main:
@@ -222,22 +222,22 @@ namespace Monogame_networking_test.Main_menu
                 case mainMenuState.levels:
                     menu.textColor = Color.DarkOliveGreen;
 
-                    l = levelsMenu.updateFileMenu(frameWork.keyState, frameWork.lastKeyState);
+                    chosenLevel = levelsMenu.updateFileMenu(frameWork.keyState, frameWork.lastKeyState);
 
                     if (frameWork.keyState.IsKeyDown(Keys.Enter) && !frameWork.lastKeyState.IsKeyDown(Keys.Enter))
                     {
                         // An empty level name means no file was picked, so Enter is ignored.
-                        if (l.level != "") 
+                        if (chosenLevel.level != "") 
                         {
-                            story.currentLevel = l;
+                            story.currentLevel = chosenLevel;
                             // Cleared before loading, so if loadLevel throws, the caller's level
                             // stays null and does not keep the old map.
                             level = null;
-                            loadLevel(l, content, ref level, camera);
-                            infoString = "Level '" + l.level + "' loaded";
+                            loadLevel(chosenLevel, content, ref level, camera);
+                            infoString = "Level '" + chosenLevel.level + "' loaded";
 
                             // The same level is handed to the local server after it loads here.
-                            frameWork.netServer.loadLevel(content, this, l);
+                            frameWork.netServer.loadLevel(content, this, chosenLevel);
                             menuState = mainMenuState.main;
                         }
                     }
@@ -415,12 +415,12 @@ namespace Monogame_networking_test.Main_menu
 
                     if (frameWork.netClient.serversFound.Count > 0)
                     {
-                        foreach (var item in frameWork.netClient.serversFound)
+                        foreach (var server in frameWork.netClient.serversFound)
                         {
-                            // Label is Item2 then Item1; Item1 as a string is kept in tags and
-                            // passed to connect.
-                            serversMenu.items.Add(item.Item2 + " " + item.Item1);
-                            serversMenu.tags.Add(item.Item1.ToString());
+                            // Label is the name then the address; the address as a string is kept
+                            // in tags and passed to connect.
+                            serversMenu.items.Add(server.name + " " + server.addr);
+                            serversMenu.tags.Add(server.addr.ToString());
                         }
                     }
 
@@ -464,11 +464,11 @@ namespace Monogame_networking_test.Main_menu
                 level = new Level();
                 // The file is read and deserialized twice; the second read below replaces this
                 // result.
-                level = ReadObjectFromXmlFileAsync(filename);
+                level = ReadObjectFromXmlFile(filename);
 
                 using StreamReader reader = new StreamReader(filename);
-                XmlSerializer ser2 = new XmlSerializer(level.GetType());
-                level = (Level)ser2.Deserialize(reader);
+                XmlSerializer serializer = new XmlSerializer(level.GetType());
+                level = (Level)serializer.Deserialize(reader);
                 reader.Close();
 
                 // Content is loaded before the map padding below, so cells added by padding are
@@ -493,15 +493,12 @@ namespace Monogame_networking_test.Main_menu
             }
         }
         
-        /// <summary>
-        /// Despite its name this runs synchronously on the calling thread.
-        /// </summary>
-        public static Level ReadObjectFromXmlFileAsync(string filename)
+        public static Level ReadObjectFromXmlFile(string filename)
         {
             Level level = new Level();
-            XmlSerializer ser2 = new XmlSerializer(typeof(Level));
+            XmlSerializer serializer = new XmlSerializer(typeof(Level));
             using StreamReader reader = new StreamReader(filename);
-            level = (Level)ser2.Deserialize(reader);
+            level = (Level)serializer.Deserialize(reader);
             reader.Close();
             return level;
         }

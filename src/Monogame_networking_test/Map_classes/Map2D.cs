@@ -59,10 +59,10 @@ namespace Monogame_networking_test.Map_classes
             }
         }
 
-        private ItemCollection itemTileSetPtr;
-        public void assignItemTileSet(ItemCollection pointer)
+        private ItemCollection itemDefinitions;
+        public void assignItemTileSet(ItemCollection items)
         {
-            itemTileSetPtr = pointer;
+            itemDefinitions = items;
         }
         public void loadContent(ContentManager content)
         {
@@ -172,14 +172,14 @@ namespace Monogame_networking_test.Map_classes
             // The inclusive bounds visit tilesHigh + 1 by tilesWide + 1 squares, which covers a
             // partly scrolled extra row and column. This relies on the grid holding one spare row
             // and column past the camera clamp.
-            for (int o = 0; o <= camera.tilesHigh; o++)
+            for (int y = 0; y <= camera.tilesHigh; y++)
             {
-                for (int p = 0; p <= camera.tilesWide; p++)
+                for (int x = 0; x <= camera.tilesWide; x++)
                 {
                     //
                     // This should be the current square to work with.
                     //
-                    MapCell _cell = rows[o + vertSquare].items[p + horizSquare];
+                    MapCell _cell = rows[y + vertSquare].items[x + horizSquare];
                     
                     if (_cell.hasItem)
                     {
@@ -215,14 +215,14 @@ namespace Monogame_networking_test.Map_classes
             MapCell _cell;
             Color color;
             // Rows hidden behind the menu are left out of the loop.
-            for (int o = 0; o <= camera.tilesHigh-menuHeight; o++)
+            for (int y = 0; y <= camera.tilesHigh-menuHeight; y++)
             {
-                for (int p = 0; p <= camera.tilesWide; p++)
+                for (int x = 0; x <= camera.tilesWide; x++)
                 {
                     //
                     // This should be the current square to work with.
                     //
-                    _cell = rows[o + vertSquare].items[p + horizSquare];
+                    _cell = rows[y + vertSquare].items[x + horizSquare];
                     //
                     // draw the tile
                     //
@@ -235,57 +235,57 @@ namespace Monogame_networking_test.Map_classes
                         color = Color.Red;
                     }
 
-                    spriteBatch.Draw(tileSet, new Rectangle((p * squareWidth)- horizScrollOffset, (o*squareHeight)- vertScrollOffset, tileWidth, tileHeight), getSourceRectangle(_cell.tile),color);
+                    spriteBatch.Draw(tileSet, new Rectangle((x * squareWidth)- horizScrollOffset, (y*squareHeight)- vertScrollOffset, tileWidth, tileHeight), getSourceRectangle(_cell.tile),color);
 
-                    if (rows[o + vertSquare].items[p + horizSquare].hasItem && rows[o + vertSquare].items[p + horizSquare].item.hasDoor)
+                    if (rows[y + vertSquare].items[x + horizSquare].hasItem && rows[y + vertSquare].items[x + horizSquare].item.hasDoor)
                     {
                         // item is a door, draw that instead of an item using itemTileSet
                         if (gameMode == GameFramework.mode.edit)
                         {
-                            if ((rows[o + vertSquare].items[p + horizSquare].item.door.orientation == MapDoor.doorOrientation.horizontal))
+                            if ((rows[y + vertSquare].items[x + horizSquare].item.door.orientation == MapDoor.doorOrientation.horizontal))
                             {
-                                spriteBatch.DrawString(spriteFont, "Horizontal", new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset), Color.Wheat);
-                                spriteBatch.DrawString(spriteFont, "door", new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+10), Color.Wheat);
-                                if (rows[o + vertSquare].items[p + horizSquare].item.door.state == MapDoor.doorState.locked)
+                                spriteBatch.DrawString(spriteFont, "Horizontal", new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset), Color.Wheat);
+                                spriteBatch.DrawString(spriteFont, "door", new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+10), Color.Wheat);
+                                if (rows[y + vertSquare].items[x + horizSquare].item.door.state == MapDoor.doorState.locked)
                                 {
-                                    spriteBatch.DrawString(spriteFont, "Locked", new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+20), Color.Wheat);
-                                    spriteBatch.DrawString(spriteFont, rows[o + vertSquare].items[p + horizSquare].item.door.key.ToString(), new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+30), Color.Wheat);
+                                    spriteBatch.DrawString(spriteFont, "Locked", new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+20), Color.Wheat);
+                                    spriteBatch.DrawString(spriteFont, rows[y + vertSquare].items[x + horizSquare].item.door.key.ToString(), new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+30), Color.Wheat);
                                 }
                                 else
                                 {
-                                    spriteBatch.DrawString(spriteFont, rows[o + vertSquare].items[p + horizSquare].item.door.state.ToString(), new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+30), Color.Wheat);
+                                    spriteBatch.DrawString(spriteFont, rows[y + vertSquare].items[x + horizSquare].item.door.state.ToString(), new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+30), Color.Wheat);
                                 }
                             }
-                                else if (rows[o + vertSquare].items[p + horizSquare].item.door.orientation == MapDoor.doorOrientation.vertical)
+                                else if (rows[y + vertSquare].items[x + horizSquare].item.door.orientation == MapDoor.doorOrientation.vertical)
                             {
-                                spriteBatch.DrawString(spriteFont, "Vertical", new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset), Color.Wheat);
-                                spriteBatch.DrawString(spriteFont, "door", new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+10), Color.Wheat);
-                                if (rows[o + vertSquare].items[p+ horizSquare].item.door.state == MapDoor.doorState.locked)
+                                spriteBatch.DrawString(spriteFont, "Vertical", new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset), Color.Wheat);
+                                spriteBatch.DrawString(spriteFont, "door", new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+10), Color.Wheat);
+                                if (rows[y + vertSquare].items[x+ horizSquare].item.door.state == MapDoor.doorState.locked)
                                 {
-                                    spriteBatch.DrawString(spriteFont, "Locked", new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+20), Color.Wheat);
-                                    spriteBatch.DrawString(spriteFont, rows[o + vertSquare].items[p + horizSquare].item.door.key.ToString(), new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+30), Color.Wheat);
+                                    spriteBatch.DrawString(spriteFont, "Locked", new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+20), Color.Wheat);
+                                    spriteBatch.DrawString(spriteFont, rows[y + vertSquare].items[x + horizSquare].item.door.key.ToString(), new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+30), Color.Wheat);
                                 }
                                 else
                                 {
-                                    spriteBatch.DrawString(spriteFont, rows[o + vertSquare].items[p + horizSquare].item.door.state.ToString(), new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+30), Color.Wheat);
+                                    spriteBatch.DrawString(spriteFont, rows[y + vertSquare].items[x + horizSquare].item.door.state.ToString(), new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+30), Color.Wheat);
                                 }  
                             }
                         }
                         else if (gameMode == GameFramework.mode.game)
                         {
-                            MapDoor _doorPtr = rows[o + vertSquare].items[p + horizSquare].item.door;
+                            MapDoor door = rows[y + vertSquare].items[x + horizSquare].item.door;
                             // One-way doors are drawn as one whole tile and disappear once open.
                             // Sliding doors are drawn as two halves that shrink toward the edges.
-                            if (_doorPtr.type == MapDoor.doorType.oneWay)
+                            if (door.type == MapDoor.doorType.oneWay)
                             {
-                                if (_doorPtr.state != MapDoor.doorState.open)
+                                if (door.state != MapDoor.doorState.open)
                                 {
                                     // The door tile is looked up with the map tileset layout but
                                     // drawn from the item tileset, so both sheets must share the
                                     // tile size and tiles per row.
-                                    Rectangle sourceRect = getSourceRectangle(_doorPtr.tile);
+                                    Rectangle sourceRect = getSourceRectangle(door.tile);
                                     float rotation = 0f;
-                                    if (_doorPtr.orientation == MapDoor.doorOrientation.horizontal)
+                                    if (door.orientation == MapDoor.doorOrientation.horizontal)
                                     {
                                         // The vertical art is used as is; horizontal doors are
                                         // turned a quarter turn about the tile centre.
@@ -293,8 +293,8 @@ namespace Monogame_networking_test.Map_classes
                                     }
                                     // With the origin at the tile centre, the destination is moved
                                     // by half a square so that the sprite still fills its cell.
-                                    spriteBatch.Draw(itemTileSetPtr.itemTileSet,
-                                         new Rectangle((p * squareWidth) - horizScrollOffset + (squareWidth / 2), (o * squareHeight) - vertScrollOffset + (squareHeight / 2), tileWidth, tileHeight),
+                                    spriteBatch.Draw(itemDefinitions.itemTileSet,
+                                         new Rectangle((x * squareWidth) - horizScrollOffset + (squareWidth / 2), (y * squareHeight) - vertScrollOffset + (squareHeight / 2), tileWidth, tileHeight),
                                          sourceRect,
                                          color,
                                          rotation, new Vector2(tileWidth / 2, tileHeight / 2), SpriteEffects.None, 0f);
@@ -307,22 +307,22 @@ namespace Monogame_networking_test.Map_classes
                                 // Turns the door's tile into its position in the tileset, then
                                 // adds the half-door rectangle to it. This works as a rectangle
                                 // within the door's own tile.
-                                Rectangle sourceRect = getSourceRectangle(_doorPtr.tile);
+                                Rectangle sourceRect = getSourceRectangle(door.tile);
 
                                 Vector2 sourceOffset = new Vector2(sourceRect.X, sourceRect.Y);
-                                sourceRect = _doorPtr.sourceRectangle1();
+                                sourceRect = door.sourceRectangle1();
                                 sourceRect.X = sourceRect.X + (int)sourceOffset.X;
                                 sourceRect.Y = sourceRect.Y + (int)sourceOffset.Y;
 
 
-                                spriteBatch.Draw(itemTileSetPtr.itemTileSet,
-                                     new Rectangle((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset, _doorPtr.width(), _doorPtr.height()),
+                                spriteBatch.Draw(itemDefinitions.itemTileSet,
+                                     new Rectangle((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset, door.width(), door.height()),
                                      sourceRect,
                                      color);
 
-                                sourceRect = getSourceRectangle(_doorPtr.tile);
+                                sourceRect = getSourceRectangle(door.tile);
                                 sourceOffset = new Vector2(sourceRect.X, sourceRect.Y);
-                                sourceRect = _doorPtr.sourceRectangle2();
+                                sourceRect = door.sourceRectangle2();
                                 sourceRect.X = sourceRect.X + (int)sourceOffset.X;
                                 sourceRect.Y = sourceRect.Y + (int)sourceOffset.Y;
 
@@ -331,8 +331,8 @@ namespace Monogame_networking_test.Map_classes
                                 // shrinking width or height leaves. At anim position 10 on a
                                 // horizontal door, each half is 22 wide, and this one starts 42
                                 // pixels in.
-                                spriteBatch.Draw(itemTileSetPtr.itemTileSet,
-                                     new Rectangle((p * squareWidth) - horizScrollOffset + (squareWidth - _doorPtr.width()), (o * squareHeight) - vertScrollOffset + (squareHeight - _doorPtr.height()), _doorPtr.width(), _doorPtr.height()),
+                                spriteBatch.Draw(itemDefinitions.itemTileSet,
+                                     new Rectangle((x * squareWidth) - horizScrollOffset + (squareWidth - door.width()), (y * squareHeight) - vertScrollOffset + (squareHeight - door.height()), door.width(), door.height()),
                                      sourceRect,
                                      color);
 
@@ -341,10 +341,10 @@ namespace Monogame_networking_test.Map_classes
                     }
                     else
                     {
-                        if (rows[o + vertSquare].items[p + horizSquare].hasItem)
+                        if (rows[y + vertSquare].items[x + horizSquare].hasItem)
                         { 
                             // item is NOT a door, and is in fact an item, draw that
-                            Rectangle sourceRect = getSourceRectangle(rows[o + vertSquare].items[p + horizSquare].item.tile);
+                            Rectangle sourceRect = getSourceRectangle(rows[y + vertSquare].items[x + horizSquare].item.tile);
                             if (gameMode == GameFramework.mode.edit)
                             {
                                 // In edit mode, items whose first target is 999999 are tinted gold
@@ -358,8 +358,8 @@ namespace Monogame_networking_test.Map_classes
                             // in both modes.
                             if (((!_cell.item.switchable.isSwitch) || (_cell.item.switchable.type != Switchable.switchTypes.area) || (gameMode == GameFramework.mode.edit)))
                             {
-                                spriteBatch.Draw(itemTileSetPtr.itemTileSet,
-                                   new Rectangle((p * itemTileSetPtr.itemTileWidth) - horizScrollOffset, (o * itemTileSetPtr.itemTileHeight) - vertScrollOffset, tileWidth, tileHeight),
+                                spriteBatch.Draw(itemDefinitions.itemTileSet,
+                                   new Rectangle((x * itemDefinitions.itemTileWidth) - horizScrollOffset, (y * itemDefinitions.itemTileHeight) - vertScrollOffset, tileWidth, tileHeight),
                                    sourceRect,
                                    color);
 
@@ -367,7 +367,7 @@ namespace Monogame_networking_test.Map_classes
                                 {
                             if ((_cell.item.switchable.targets != null) && (_cell.item.switchable.targets.Count > 0 && _cell.item.switchable.targets[0] == 999999))
                                     { 
-                                        spriteBatch.DrawString(spriteFont, "To level " + _cell.item.switchable.nextLevelName, new Vector2((p * squareWidth) - horizScrollOffset, (o * squareHeight) - vertScrollOffset+20), Color.Wheat);
+                                        spriteBatch.DrawString(spriteFont, "To level " + _cell.item.switchable.nextLevelName, new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+20), Color.Wheat);
                                     }
                                 }
                             }
@@ -412,19 +412,19 @@ namespace Monogame_networking_test.Map_classes
                 spriteBatch.Draw(texture, new Rectangle(i * squareWidth + screenPos.X, (mapHeight * squareHeight)+ screenPos.Y, squareWidth, squareHeight), new Rectangle(0, 0, 1, 1), edgeColor);
             }
             MapCell _cell;
-            for (int o = 0; o <= mapHeight-1; o++)
+            for (int y = 0; y <= mapHeight-1; y++)
             {
-                for (int p = 0; p <= mapWidth-1; p++)
+                for (int x = 0; x <= mapWidth-1; x++)
                 {
                     //
                     // This should be the current square to work with.
                     //
-                    _cell = rows[o].items[p];
+                    _cell = rows[y].items[x];
                     //
                     // draw the tile
                     //
                     spriteBatch.Draw(tileSet,
-                        new Rectangle((p * squareWidth)+screenPos.X, (o * squareHeight) + screenPos.Y, squareWidth, squareHeight),
+                        new Rectangle((x * squareWidth)+screenPos.X, (y * squareHeight) + screenPos.Y, squareWidth, squareHeight),
                         getSourceRectangle(_cell.tile),edgeColor);
 
                     

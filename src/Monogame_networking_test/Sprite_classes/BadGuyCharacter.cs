@@ -358,12 +358,12 @@ namespace Monogame_networking_test.Sprite_classes
         {
             //if the bad guy is within a certain distance to the player, try to attack
             float distance = (sprite.location - player.sprite.location).Length();
-            float speed2 = walkSpeed;
+            float chaseSpeed = walkSpeed;
             if (distance < 200)
             {
                 if (distance < 20)
                 {
-                    speed2 = 0;
+                    chaseSpeed = 0;
                     currentAnim.animSpeed = 1;
                     setAttackAnim();
                 }
@@ -388,7 +388,7 @@ namespace Monogame_networking_test.Sprite_classes
 
                 // The animation speed set above is passed as the move rate, so it stays 1 while
                 // attacking and 0 while walking.
-                moveBy(map, moveVector, speed2, true, 0, camera, (float)currentAnim.animSpeed);
+                moveBy(map, moveVector, chaseSpeed, true, 0, camera, (float)currentAnim.animSpeed);
 
             }
             else

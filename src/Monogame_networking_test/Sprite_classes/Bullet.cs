@@ -40,7 +40,7 @@ namespace Monogame_networking_test.Sprite_classes
 
         }
 
-        Random r = new Random();
+        Random random = new Random();
         /// <summary>
         /// Makes a fresh copy from a template. startLife is taken from the template's life, so the
         /// thrown bounce timings scale with it.
@@ -105,7 +105,7 @@ namespace Monogame_networking_test.Sprite_classes
                                 hitWall)
                     {
                         // A random turn of up to ±45 degrees.
-                        double angle = (0.5 - this.r.NextDouble()) * Math.PI * .5;
+                        double angle = (0.5 - this.random.NextDouble()) * Math.PI * .5;
 
                         double oldHeading = Math.Atan2(this.direction.Y, this.direction.X);
                         double newHeading = oldHeading + angle;

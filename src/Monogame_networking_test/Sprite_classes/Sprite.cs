@@ -316,9 +316,9 @@ namespace Monogame_networking_test.Sprite_classes
 
                                 if (pos2.X + opponentRectangle.Left > opponentRectangle.Left && pos2.X + opponentRectangle.Left < opponentRectangle.Right && pos2.Y + opponentRectangle.Top > opponentRectangle.Top && pos2.Y + opponentRectangle.Top < opponentRectangle.Bottom-1)
                                 {
-                                    int green_x = (int)(pos2.X + opponentRectangle.Left);
-                                    int green_y = (int)(pos2.Y + opponentRectangle.Top);
-                                    int i = green_y * opponent.spritesheet.Width + green_x;
+                                    int opponentX = (int)(pos2.X + opponentRectangle.Left);
+                                    int opponentY = (int)(pos2.Y + opponentRectangle.Top);
+                                    int i = opponentY * opponent.spritesheet.Width + opponentX;
                                     if (i < opponentPixels.Length)
                                     {
                                         if (opponentPixels[i].A > 0)

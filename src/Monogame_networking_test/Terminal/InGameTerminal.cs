@@ -132,14 +132,14 @@ namespace Monogame_networking_test.Terminal {
                 case TerminalMenuState.weapons:
                     // Returns the selected item only when Buy is confirmed with Enter; choosing
                     // Exit changes menuState through the ref instead.
-                    StoreItem gunShop = storeMenu.update(keyState, lastKeyState, ref menuState);
-                    if (gunShop != null) {
+                    StoreItem gunToBuy = storeMenu.update(keyState, lastKeyState, ref menuState);
+                    if (gunToBuy != null) {
                         bool alreadyOwned = false;
                         // A gun already in the backpack is refused with the denied sound, so each
                         // gun can be bought only once.
-                        if (gunShop.itemType == StoreItem.ItemTypes.gun) {
-                            foreach (Gun itterateTroughGuns in player.backPack.guns) {
-                                if (itterateTroughGuns.storeInfo.typeIndex == gunShop.typeIndex) {
+                        if (gunToBuy.itemType == StoreItem.ItemTypes.gun) {
+                            foreach (Gun ownedGun in player.backPack.guns) {
+                                if (ownedGun.storeInfo.typeIndex == gunToBuy.typeIndex) {
                                     sndDenied.Play();
                                     alreadyOwned = true;
                                     break;
@@ -149,11 +149,11 @@ namespace Monogame_networking_test.Terminal {
                         if (!alreadyOwned) {
                             // Equal price and credits is allowed; e.g. 100 credits buys a 100 cr
                             // gun and leaves 0.
-                            if (gunShop.price <= player.backPack.credits) {
-                                player.backPack.credits -= gunShop.price;
+                            if (gunToBuy.price <= player.backPack.credits) {
+                                player.backPack.credits -= gunToBuy.price;
                                 // A new Gun is built from the definition rather than the store
                                 // entry, and the newest purchase becomes the equipped gun.
-                                Gun newGun = new Gun(level.gunDefinitions.guns[gunShop.typeIndex]);
+                                Gun newGun = new Gun(level.gunDefinitions.guns[gunToBuy.typeIndex]);
                                 player.backPack.guns.Add(newGun);
                                 player.hasGun = true;
                                 player.gun = player.backPack.guns[player.backPack.guns.Count - 1];
@@ -166,12 +166,12 @@ namespace Monogame_networking_test.Terminal {
                     }
                     break;
                 case TerminalMenuState.supplies:
-                    StoreItem itemShop = storeMenu.update(keyState, lastKeyState, ref menuState);
-                    if (itemShop != null) {
+                    StoreItem itemToBuy = storeMenu.update(keyState, lastKeyState, ref menuState);
+                    if (itemToBuy != null) {
                         // Credits are checked first, but they are taken only when at least one
                         // effect applied, so a useless purchase costs nothing.
-                        if (itemShop.price <= player.backPack.credits) {
-                            MapItem mapItemDefinition = level.itemDefinitions.itemDefinitions[itemShop.typeIndex];
+                        if (itemToBuy.price <= player.backPack.credits) {
+                            MapItem mapItemDefinition = level.itemDefinitions.itemDefinitions[itemToBuy.typeIndex];
                             bool changedSomething = false;
                             if (mapItemDefinition.bullets > 0) {
                                 // Ammo is only topped up when the clip is not full; e.g. ammo 25,
@@ -215,7 +215,7 @@ namespace Monogame_networking_test.Terminal {
                                 changedSomething = true;
                             }
                             if (changedSomething == true) {
-                                player.backPack.credits -= itemShop.price;
+                                player.backPack.credits -= itemToBuy.price;
                                 sndCheckout.Play();
                             }
                             else {

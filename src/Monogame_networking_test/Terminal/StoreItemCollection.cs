@@ -17,8 +17,8 @@ namespace Monogame_networking_test.Terminal {
         /// Loads each item's picture, so every entry needs a valid pictureName when this runs.
         /// </summary>
         public void loadContent(ContentManager content) {
-            foreach(StoreItem itterate in items) {
-                itterate.loadContent(content);
+            foreach(StoreItem item in items) {
+                item.loadContent(content);
             }
             arrow = content.Load<Texture2D>(arrowName);
         }

@@ -80,8 +80,8 @@ namespace Monogame_networking_test.Terminal {
             // An owned gun is drawn darker with a "Bought" label; the same colour test drives that
             // label.
             if (items.items[selectedItem].itemType == StoreItem.ItemTypes.gun) {
-                foreach (Gun itterateTroughGuns in backpack.guns) {
-                    if (itterateTroughGuns.storeInfo.typeIndex == items.items[selectedItem].typeIndex) {
+                foreach (Gun ownedGun in backpack.guns) {
+                    if (ownedGun.storeInfo.typeIndex == items.items[selectedItem].typeIndex) {
                         weaponShopColor = Color.DarkOliveGreen;
                     }
                 }
@@ -117,12 +117,12 @@ namespace Monogame_networking_test.Terminal {
             do {
                 if (descriptionText.Length > maxRowLength) {
                     printRow = descriptionText.Substring(0, maxRowLength - 1);
-                    int f = printRow.LastIndexOf(" ");
-                    if (f > 0) {
+                    int spacePos = printRow.LastIndexOf(" ");
+                    if (spacePos > 0) {
                         // Cuts at the last space; the space stays at the start of the remaining
                         // text and goes into the next row.
-                        printRow = descriptionText.Substring(0, f);
-                        descriptionText = descriptionText.Remove(0,f);
+                        printRow = descriptionText.Substring(0, spacePos);
+                        descriptionText = descriptionText.Remove(0,spacePos);
                     }
                     else {
                         // With no usable space, the text is hard-split after 29 characters.

@@ -830,15 +830,15 @@ namespace The_Mining_Colony_21.Edit_classes
                 //place badguy with left click; an empty slot of the menu places nothing
                 if (this.newCharacterId >= 0 && this.newCharacterId < level.badGuyTemplates.Count)
                 {
-                    BadGuyCharacter badGuy1 = level.badGuyTemplates[newCharacterId];
+                    BadGuyCharacter template = level.badGuyTemplates[newCharacterId];
                     SpawnLocation spawnLocation = new SpawnLocation();
-                    spawnLocation.behaviour = badGuy1.behaviour;
+                    spawnLocation.behaviour = template.behaviour;
                     spawnLocation.characterId = newCharacterId;
                     spawnLocation.location = camera.mapXYFromScreenPos(level.map, new Point(Mouse.GetState().X, Mouse.GetState().Y));
                     // Every placed enemy faces a random direction.
                     spawnLocation.orientation = (float)(_rand.NextDouble() * Math.PI * 2);
                     //align to grid
-                    if (badGuy1.alignToGrid == true)
+                    if (template.alignToGrid == true)
                     {
                         // Snaps to the cell centre. With tileWidth 32 and X = 70: 70 - 6 = 64,
                         // then +16 = 80.
@@ -853,7 +853,7 @@ namespace The_Mining_Colony_21.Edit_classes
                     report = "SpawnLocation " + spawnLocation.location.ToString() + " behaviour " + spawnLocation.behaviour.ToString();
                     // The enemy is spawned now, so it shows in the editor, and also recorded as a
                     // spawn point for when the level loads.
-                    badGuys.spawn(spawnLocation.location, badGuy1, false);
+                    badGuys.spawn(spawnLocation.location, template, false);
                 }
                 //place player-character
                 else if (this.newCharacterId < 0)

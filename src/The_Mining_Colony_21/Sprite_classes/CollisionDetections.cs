@@ -253,12 +253,12 @@ namespace The_Mining_Colony_21.Sprite_classes
             }
             for (int b = firstBaddie; b < badGuys.badGuys.Count; b++)
             {
-                BadGuyCharacter badie = badGuys.badGuys[b];
-                if (badie.hasGun)
+                BadGuyCharacter baddie = badGuys.badGuys[b];
+                if (baddie.hasGun)
                 {
-                    if (badie.gun.bullets.Count > 0)
+                    if (baddie.gun.bullets.Count > 0)
                     {
-                        int firstBullet = badie.gun.bullets.Count - 1;
+                        int firstBullet = baddie.gun.bullets.Count - 1;
                         if (b == nextBaddie && nextBaddieBullet != -1 && nextBaddieBullet < firstBullet)
                         {
                             firstBullet = nextBaddieBullet;
@@ -277,17 +277,17 @@ namespace The_Mining_Colony_21.Sprite_classes
                             if (player.life > 0)
                             {
                                 // bullet already hit target and doesn't damage
-                                if (badie.gun.bullets[i].hitTarget && !badie.gun.explosionDoesDamage)
+                                if (baddie.gun.bullets[i].hitTarget && !baddie.gun.explosionDoesDamage)
                                 {
                                     // Skips only this bullet; later bullets from the same gun are
                                     // still tested.
                                     continue;
                                 }
-                                else if (badie.gun.bullets[i].sprite.collisionWith(badie.gun.bullets[i].tileId, player.sprite, (int)player.currentAnim.currentAnimPosition))
+                                else if (baddie.gun.bullets[i].sprite.collisionWith(baddie.gun.bullets[i].tileId, player.sprite, (int)player.currentAnim.currentAnimPosition))
                                 {
-                                    badie.gun.bullets[i].hitTarget = true;
+                                    baddie.gun.bullets[i].hitTarget = true;
 
-                                    if (player.doHurt(gameTime, badie.gun.damage))
+                                    if (player.doHurt(gameTime, baddie.gun.damage))
                                     {
                                         gameMode = GameFramework.mode.gameOver;
                                     }

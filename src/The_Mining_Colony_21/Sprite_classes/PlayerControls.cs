@@ -45,8 +45,8 @@ namespace The_Mining_Colony_21.Sprite_classes
            {
                lastMouseState = mouseState;
            }
-           var currentX = mouseState.X - lastMouseState.X;
-           newMovement.turn = currentX * mouseScale;
+           var mouseDeltaX = mouseState.X - lastMouseState.X;
+           newMovement.turn = mouseDeltaX * mouseScale;
 
             float currentOrientation = player.sprite.orientation + newMovement.turn;
 
