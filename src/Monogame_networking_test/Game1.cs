@@ -235,7 +235,7 @@ namespace Monogame_networking_test
 					// Any key pressed after a frame with no keys down returns to the main menu, so
 					// a key still held from play does not skip the game over or level finished
 					// screen.
-					if ((lastKeyState.GetPressedKeys().Length == (int)0) & (frameWork.keyState.GetPressedKeys().Length != (int)0))
+					if ((lastKeyState.GetPressedKeys().Length == 0) & (frameWork.keyState.GetPressedKeys().Length != 0))
 					{
 						frameWork.gameMode = GameFramework.mode.mainMenu;
 					}

@@ -461,7 +461,6 @@ namespace Monogame_networking_test.Main_menu
            
             if (File.Exists(filename))
             {
-                level = new Level();
                 // The file is read and deserialized twice; the second read below replaces this
                 // result.
                 level = ReadObjectFromXmlFile(filename);
@@ -495,10 +494,9 @@ namespace Monogame_networking_test.Main_menu
         
         public static Level ReadObjectFromXmlFile(string filename)
         {
-            Level level = new Level();
             XmlSerializer serializer = new XmlSerializer(typeof(Level));
             using StreamReader reader = new StreamReader(filename);
-            level = (Level)serializer.Deserialize(reader);
+            Level level = (Level)serializer.Deserialize(reader);
             reader.Close();
             return level;
         }
@@ -522,15 +520,15 @@ namespace Monogame_networking_test.Main_menu
         {
             // Main menu screen
             spriteBatch.Draw(menuBackGround, new Rectangle(
-                (int)((camera.drawArea.Width - menuBackGround.Width) / 2),
-                (int)((camera.drawArea.Height - menuBackGround.Height) / 2),
+                (camera.drawArea.Width - menuBackGround.Width) / 2,
+                (camera.drawArea.Height - menuBackGround.Height) / 2,
                 menuBackGround.Width,
                 menuBackGround.Height),
                 Color.White);
 
             // Anchors the menu 280 pixels left of and above the screen centre; sub-menus sit 200
             // pixels to the right of it.
-            menu.pos = new Point((int)(camera.drawArea.Width / 2) - 280, (int)(camera.drawArea.Height / 2) - 280);
+            menu.pos = new Point(camera.drawArea.Width / 2 - 280, camera.drawArea.Height / 2 - 280);
             menu.draw(spriteBatch, graphicsDevice);
             if (menuState == mainMenuState.levels)
             {

@@ -143,10 +143,10 @@ namespace Monogame_networking_test.Map_classes
             //
             // X and Y in map coordinates
             // 
-            int squareX = (int)Math.Floor((float)(pos.X / tileWidth));
+            int squareX = (int)Math.Floor(pos.X / tileWidth);
             // Floor, not truncation, so small negative positions map to square -1 and fail the
             // bounds check rather than folding into square 0.
-            int squareY = (int)Math.Floor((float)(pos.Y / tileHeight));
+            int squareY = (int)Math.Floor(pos.Y / tileHeight);
             if (squareY >= 0 && squareY <= mapHeight && squareX >= 0 && squareX <= mapWidth)
             {
                 cell = rows[squareY].items[squareX];

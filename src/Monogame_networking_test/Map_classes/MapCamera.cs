@@ -23,8 +23,8 @@ namespace Monogame_networking_test.Map_classes
         public Vector2 getFirstSquare(Map2D map,int menuHeight)
         {
             // get the top left visible square
-            Vector2 _firstSquare = new Vector2((int)System.Math.Floor((float)(camLocation.X / map.tileWidth)),
-                                               (int)System.Math.Floor((float)(camLocation.Y / map.tileHeight)));
+            Vector2 _firstSquare = new Vector2((int)System.Math.Floor(camLocation.X / map.tileWidth),
+                                               (int)System.Math.Floor(camLocation.Y / map.tileHeight));
             
             if (_firstSquare.X < 0f)
             {
@@ -58,12 +58,12 @@ namespace Monogame_networking_test.Map_classes
             MapCell cell;
             int screenX = pos.X;
             int screenY = pos.Y;
-            int squareX = (int)System.Math.Floor((float)(screenX + camLocation.X) / map.tileWidth);
-            int squareY = (int)System.Math.Floor((float)(screenY + camLocation.Y) / map.tileHeight);
+            int squareX = (int)System.Math.Floor((screenX + camLocation.X) / map.tileWidth);
+            int squareY = (int)System.Math.Floor((screenY + camLocation.Y) / map.tileHeight);
             // Inclusive bounds match the spare row and column that clearMap builds.
             if (squareY >= 0 && squareY <= map.mapHeight && squareX >= 0 && squareX <= map.mapWidth)
             {
-                cell = map.rows[(int)squareY].items[(int)squareX];
+                cell = map.rows[squareY].items[squareX];
             }
             else
             {
@@ -137,19 +137,19 @@ namespace Monogame_networking_test.Map_classes
             {
                 // Abs is used because the direction is chosen by which edge is near, not by the
                 // sign of the move.
-                camLocation += new Vector2((float)System.Math.Abs(player.sprite.moveDir.X), 0);
+                camLocation += new Vector2(System.Math.Abs(player.sprite.moveDir.X), 0);
             }
             else if (screenPos.X < drawArea.Left+scrollBorder)
             {
-                camLocation -= new Vector2((float)System.Math.Abs(player.sprite.moveDir.X), 0);
+                camLocation -= new Vector2(System.Math.Abs(player.sprite.moveDir.X), 0);
             }
             if (screenPos.Y > drawArea.Bottom-scrollBorder)
             {
-                camLocation += new Vector2(0, (float)System.Math.Abs(player.sprite.moveDir.Y));
+                camLocation += new Vector2(0, System.Math.Abs(player.sprite.moveDir.Y));
             }
             else if (screenPos.Y < drawArea.Top+scrollBorder)
             {
-                camLocation -= new Vector2(0,(float)System.Math.Abs(player.sprite.moveDir.Y));
+                camLocation -= new Vector2(0,System.Math.Abs(player.sprite.moveDir.Y));
             }
             // limit the scroll coordinates to the map size.
             if (camLocation.X<0f)

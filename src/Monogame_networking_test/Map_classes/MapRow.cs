@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection.Metadata.Ecma335;
 
 namespace Monogame_networking_test.Map_classes
 {

@@ -80,11 +80,7 @@ namespace Monogame_networking_test.Sprite_classes
             newBadGuy.behaviour = this.behaviour;
             
             
-            // Goes through a local so the copy lands on this enemy's own sprite and not the
-            // template's.
-            var s = newBadGuy.sprite;
-            s.copyFrom(this.sprite);
-            newBadGuy.sprite = s;
+            newBadGuy.sprite.copyFrom(this.sprite);
         }
 
         /// <summary>
@@ -184,8 +180,7 @@ namespace Monogame_networking_test.Sprite_classes
         /// </summary>
         public void playerCollision(Map2D map, PlayerCharacter player, MapCamera camera, DecorationCollection decorations)
         {
-            behaviourTypes tmp = this.behaviour;
-            switch (tmp)
+            switch (this.behaviour)
             {
                 case behaviourTypes.nonmoving:
                     {

@@ -148,8 +148,7 @@ namespace Monogame_networking_test.Sprite_classes
         {
             get
             {
-                Rectangle rtn = sprite.squareBoundingBox();
-                return rtn;
+                return sprite.squareBoundingBox();
             }
         }
 
@@ -454,8 +453,6 @@ namespace Monogame_networking_test.Sprite_classes
         /// </summary>
         public byte[] serializeState(GameTime gameTime)
         {
-            float deltaT = (float)(gameTime.TotalGameTime.TotalMilliseconds - lastSerialized);
-
             //one byte for message identification, 8 for the id, 16 for position and movement vectors, 4 for orientation
             byte[] buffer = new byte[29];
 

@@ -166,8 +166,7 @@ namespace Monogame_networking_test.Sprite_classes
 
             if (bulletParameters.sprite.spriteSheetName != "")
             {
-                Texture2D temp = content.Load<Texture2D>(bulletParameters.sprite.spriteSheetName);
-                bulletParameters.sprite.setSpriteSheet(temp);
+                bulletParameters.sprite.setSpriteSheet(content.Load<Texture2D>(bulletParameters.sprite.spriteSheetName));
             }
         }
 
@@ -260,10 +259,10 @@ namespace Monogame_networking_test.Sprite_classes
 
                 if(ammoLevel > 0)
                 {
-                    Bullet temp = new Bullet(this.bulletParameters);
+                    Bullet bullet = new Bullet(this.bulletParameters);
                     // The owner's current speed is added so bullets do not fall behind a moving
                     // shooter.
-                    temp.speed += owner.currentSpeed;
+                    bullet.speed += owner.currentSpeed;
 
 
                     // For example, with spreadAngle 0.5 the offset goes 0.1, 0.2 … 0.6 and then
@@ -275,18 +274,18 @@ namespace Monogame_networking_test.Sprite_classes
                     }
                     
                     
-                    temp.direction.X = (float)Math.Cos(owner.sprite.orientation + currentDirection);
-                    temp.direction.Y = (float)Math.Sin(owner.sprite.orientation + currentDirection);
-                    temp.direction.Normalize();
-                    temp.sprite.orientation = (float)Math.Atan2(temp.direction.Y, temp.direction.X);
-                    temp.sprite.location = getNozzlePosition(owner);
+                    bullet.direction.X = (float)Math.Cos(owner.sprite.orientation + currentDirection);
+                    bullet.direction.Y = (float)Math.Sin(owner.sprite.orientation + currentDirection);
+                    bullet.direction.Normalize();
+                    bullet.sprite.orientation = (float)Math.Atan2(bullet.direction.Y, bullet.direction.X);
+                    bullet.sprite.location = getNozzlePosition(owner);
 
                     if(sndHit != null)
                     {
-                        temp.sndHitInstance = sndHit.CreateInstance();
+                        bullet.sndHitInstance = sndHit.CreateInstance();
                     }
 
-                    bullets.Add(temp);
+                    bullets.Add(bullet);
 
                     if(gunType == GunTypes.projectile)
                     {

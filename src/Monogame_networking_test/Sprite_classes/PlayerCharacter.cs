@@ -68,7 +68,6 @@ namespace Monogame_networking_test.Sprite_classes
         public void update(KeyboardState keyboardState, GameTime gameTime, Movement movement, Map2D map, MapCamera camera)
         {
             float moveDistance=(float)(gameTime.TotalGameTime.TotalMilliseconds - lastUpdated);
-            float threshold = 0.1f;
 
             movement.move *= moveDistance;
             moveBy(map, movement, true, 0, camera);
@@ -507,7 +506,7 @@ namespace Monogame_networking_test.Sprite_classes
             if (buffer == null || buffer.Length < positionPacketLength)
                 return;
 
-            sprite.location.X = BitConverter.ToSingle(buffer, 9); ;
+            sprite.location.X = BitConverter.ToSingle(buffer, 9);
             sprite.location.Y = BitConverter.ToSingle(buffer, 13);
             sprite.moveDir.X = BitConverter.ToSingle(buffer, 17);
             sprite.moveDir.Y = BitConverter.ToSingle(buffer, 21);
@@ -518,7 +517,7 @@ namespace Monogame_networking_test.Sprite_classes
         {
             float refreshInterval = (float)(gameTime.TotalGameTime.TotalMilliseconds - nextPosition.receivedAt);
             float lastUpdateInterval = (float)(nextPosition.receivedAt - lastPosition.receivedAt);
-            float refreshFrac = (float)(refreshInterval / lastUpdateInterval);
+            float refreshFrac = refreshInterval / lastUpdateInterval;
 
             if (refreshFrac <= 1)
             {

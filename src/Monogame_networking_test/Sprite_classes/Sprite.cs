@@ -99,7 +99,7 @@ namespace Monogame_networking_test.Sprite_classes
                     drawDestRectangle,
                     getSourceRectangle(tileId),
                     tintColor,
-                    (float)(orientation+baseHeadingDirection),
+                    orientation + baseHeadingDirection,
                     new Vector2(((float)spriteWidth) / 2, ((float)spriteHeight) / 2), SpriteEffects.None, 0);
             }
         }

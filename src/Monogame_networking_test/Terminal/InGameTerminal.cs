@@ -177,7 +177,7 @@ namespace Monogame_networking_test.Terminal {
                                 // Ammo is only topped up when the clip is not full; e.g. ammo 25,
                                 // clip 30, bullets 10 gives 30, not 35.
                                 if (player.gun.ammoLevel < player.gun.clipSize) {
-                                    player.gun.ammoLevel = (int)MathHelper.Clamp(player.gun.ammoLevel += mapItemDefinition.bullets, 0, player.gun.clipSize);
+                                    player.gun.ammoLevel = MathHelper.Clamp(player.gun.ammoLevel += mapItemDefinition.bullets, 0, player.gun.clipSize);
                                     changedSomething = true;
                                 }
                             }
@@ -186,7 +186,7 @@ namespace Monogame_networking_test.Terminal {
                                 // exceed maxClips; e.g. 3 of 4 plus 2 is denied rather than capped
                                 // at 4.
                                 if ((player.gun.clipsLevel + mapItemDefinition.clips) <= player.gun.maxClips) {
-                                    player.gun.clipsLevel = (int)MathHelper.Clamp(player.gun.clipsLevel += mapItemDefinition.clips, 0, player.gun.maxClips);
+                                    player.gun.clipsLevel = MathHelper.Clamp(player.gun.clipsLevel += mapItemDefinition.clips, 0, player.gun.maxClips);
                                     changedSomething = true;
                                 }
                             }

@@ -66,8 +66,7 @@ namespace Monogame_networking_test.Terminal {
                 rect = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
                 rect.SetData(new[] { Color.White });
             }
-            Color color = Color.Red;
-            spriteBatch.Draw(rect, new Rectangle(pos.X - 15, pos.Y + 55 + (selectedItem * 30), 10, 10), new Rectangle(0, 0, 1, 1), color);
+            spriteBatch.Draw(rect, new Rectangle(pos.X - 15, pos.Y + 55 + (selectedItem * 30), 10, 10), new Rectangle(0, 0, 1, 1), Color.Red);
         }
         /// <summary>
         /// Same navigation as update for fileItems, without skipping spacer entries.
@@ -103,8 +102,7 @@ namespace Monogame_networking_test.Terminal {
                 rect = new Texture2D(graphicsDevice, 1, 1, false, SurfaceFormat.Color);
                 rect.SetData(new[] { Color.White });
             }
-            Color color = Color.Red;
-            spriteBatch.Draw(rect, new Rectangle(pos.X - 15, pos.Y + 55 + (selectedItem * 30), 10, 10), new Rectangle(0, 0, 1, 1), color);
+            spriteBatch.Draw(rect, new Rectangle(pos.X - 15, pos.Y + 55 + (selectedItem * 30), 10, 10), new Rectangle(0, 0, 1, 1), Color.Red);
         }
     }
 }

@@ -213,7 +213,7 @@ namespace The_Mining_Colony_21.Edit_classes
                         //draw with left-click with pointer on level
                         else
                         {
-                            currentCell.tile = (int)newTileId;
+                            currentCell.tile = newTileId;
                         }
                     }
 
@@ -494,8 +494,8 @@ namespace The_Mining_Colony_21.Edit_classes
         private int pickMapItem(MapCamera camera, Level level)
         {
             // Map mapItems new tileId from clicked menu
-            return (int)(this.menuStartTile + (int)(Math.Floor((double)(Mouse.GetState().Y - (camera.tilesHigh - this.menuHeight) * level.map.tileHeight) / level.map.tileHeight) * level.itemDefinitions.itemTileSetWidth) +
-                (int)Math.Floor((double)Mouse.GetState().X / level.map.tileWidth));
+            return this.menuStartTile + (int)(Math.Floor((double)(Mouse.GetState().Y - (camera.tilesHigh - this.menuHeight) * level.map.tileHeight) / level.map.tileHeight) * level.itemDefinitions.itemTileSetWidth) +
+                (int)Math.Floor((double)Mouse.GetState().X / level.map.tileWidth);
         }
 
         /// <summary>

@@ -59,9 +59,9 @@ namespace The_Mining_Colony_21.Sprite_classes
                     newMovement.mode = Movement.WalkMode.run;
 
                     // Speed is clamped so repeated acceleration never goes past runSpeed.
-                    if (speed >= (float)player.runSpeed)
+                    if (speed >= player.runSpeed)
                     {
-                        speed = (float)player.runSpeed;
+                        speed = player.runSpeed;
                     }
 
                 }
@@ -71,9 +71,9 @@ namespace The_Mining_Colony_21.Sprite_classes
                     newMovement.mode = Movement.WalkMode.walk;
 
 
-                    if (speed >= (float)player.walkSpeed)
+                    if (speed >= player.walkSpeed)
                     {
-                        speed = (float)player.walkSpeed;
+                        speed = player.walkSpeed;
                     }
                 }             
              }
@@ -86,9 +86,9 @@ namespace The_Mining_Colony_21.Sprite_classes
                     newMovement.mode = Movement.WalkMode.run;
 
                     // Reversing is clamped the same way, to minus runSpeed or minus walkSpeed.
-                    if (speed <= (float)player.runSpeed * -1.0f)
+                    if (speed <= player.runSpeed * -1.0f)
                     {
-                        speed = (float)player.runSpeed * -1.0f;
+                        speed = player.runSpeed * -1.0f;
                     }
                 }
                 else  // walk
@@ -96,9 +96,9 @@ namespace The_Mining_Colony_21.Sprite_classes
                     speed -= accelerationWalk;
                     newMovement.mode = Movement.WalkMode.walk;
 
-                    if (speed <= (float)player.walkSpeed * -1.0f)
+                    if (speed <= player.walkSpeed * -1.0f)
                     {
-                        speed = (float)player.walkSpeed * -1.0f;
+                        speed = player.walkSpeed * -1.0f;
                     }
                 }
             }
@@ -180,11 +180,11 @@ namespace The_Mining_Colony_21.Sprite_classes
 
             if (keyState.IsKeyDown(Keys.LeftShift) || keyState.IsKeyDown(Keys.RightShift))
             {
-                speed = (float)player.runSpeed;
+                speed = player.runSpeed;
             }
             else
             {
-                speed = (float)player.walkSpeed;
+                speed = player.walkSpeed;
             }
 
             // change gun with backslash OR numpad 0

@@ -44,7 +44,7 @@ namespace The_Mining_Colony_21.Terminal
         {
             int centerX = (camera.drawArea.Width / 2);
             spriteBatch.Draw(topBKG, new Rectangle(
-                (int)((camera.drawArea.Width - topBKG.Width) / 2),
+                (camera.drawArea.Width - topBKG.Width) / 2,
                 0,
                 topBKG.Width,
                 topBKG.Height),
