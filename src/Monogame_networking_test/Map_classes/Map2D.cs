@@ -84,15 +84,15 @@ namespace Monogame_networking_test.Map_classes
             _rows.Clear();
             for (int r = 0; r <= mapHeight; r++)
             {
-                MapRow _row = new MapRow();
+                MapRow row = new MapRow();
                 for (int i = 0; i <= mapWidth; i++)
                 {
-                    MapCell _cell = new MapCell();
-                    _cell.tile = tileId;
-                    _cell.walkable = walkable;
-                    _row.items.Add(_cell);
+                    MapCell cell = new MapCell();
+                    cell.tile = tileId;
+                    cell.walkable = walkable;
+                    row.items.Add(cell);
                 }
-                _rows.Add(_row);
+                _rows.Add(row);
             }
         }
         public List<MapRow> rows
@@ -179,13 +179,13 @@ namespace Monogame_networking_test.Map_classes
                     //
                     // This should be the current square to work with.
                     //
-                    MapCell _cell = rows[y + vertSquare].items[x + horizSquare];
+                    MapCell cell = rows[y + vertSquare].items[x + horizSquare];
                     
-                    if (_cell.hasItem)
+                    if (cell.hasItem)
                     {
                         // Door open and close sounds are shared instances, so two doors moving at
                         // the same time play through one sound instance.
-                        _cell.item.update(level,_cell, player, badGuys, doorSndInstance, oneWayDoorSndInstance);
+                        cell.item.update(level,cell, player, badGuys, doorSndInstance, oneWayDoorSndInstance);
                     }
                 
                 }
@@ -212,7 +212,7 @@ namespace Monogame_networking_test.Map_classes
             int vertSquare = (int)firstSquare.Y;
 
             // draw the tiles
-            MapCell _cell;
+            MapCell cell;
             Color color;
             // Rows hidden behind the menu are left out of the loop.
             for (int y = 0; y <= camera.tilesHigh-menuHeight; y++)
@@ -222,11 +222,11 @@ namespace Monogame_networking_test.Map_classes
                     //
                     // This should be the current square to work with.
                     //
-                    _cell = rows[y + vertSquare].items[x + horizSquare];
+                    cell = rows[y + vertSquare].items[x + horizSquare];
                     //
                     // draw the tile
                     //
-                    if (_cell.walkable || !(gameMode == GameFramework.mode.edit))
+                    if (cell.walkable || !(gameMode == GameFramework.mode.edit))
                     {
                         color = Color.White;
                     }
@@ -235,7 +235,7 @@ namespace Monogame_networking_test.Map_classes
                         color = Color.Red;
                     }
 
-                    spriteBatch.Draw(tileSet, new Rectangle((x * squareWidth)- horizScrollOffset, (y*squareHeight)- vertScrollOffset, tileWidth, tileHeight), getSourceRectangle(_cell.tile),color);
+                    spriteBatch.Draw(tileSet, new Rectangle((x * squareWidth)- horizScrollOffset, (y*squareHeight)- vertScrollOffset, tileWidth, tileHeight), getSourceRectangle(cell.tile),color);
 
                     if (rows[y + vertSquare].items[x + horizSquare].hasItem && rows[y + vertSquare].items[x + horizSquare].item.hasDoor)
                     {
@@ -349,14 +349,14 @@ namespace Monogame_networking_test.Map_classes
                             {
                                 // In edit mode, items whose first target is 999999 are tinted gold
                                 // and labelled with the next level name below.
-                                if ((_cell.item.switchable.targets != null) && (_cell.item.switchable.targets.Count > 0 && _cell.item.switchable.targets[0] == 999999))
+                                if ((cell.item.switchable.targets != null) && (cell.item.switchable.targets.Count > 0 && cell.item.switchable.targets[0] == 999999))
                                 { 
                                     color = Color.Gold;
                                 }
                             }
                             // Area switches are not drawn during play; every other item is drawn
                             // in both modes.
-                            if (((!_cell.item.switchable.isSwitch) || (_cell.item.switchable.type != Switchable.switchTypes.area) || (gameMode == GameFramework.mode.edit)))
+                            if (((!cell.item.switchable.isSwitch) || (cell.item.switchable.type != Switchable.switchTypes.area) || (gameMode == GameFramework.mode.edit)))
                             {
                                 spriteBatch.Draw(itemDefinitions.itemTileSet,
                                    new Rectangle((x * itemDefinitions.itemTileWidth) - horizScrollOffset, (y * itemDefinitions.itemTileHeight) - vertScrollOffset, tileWidth, tileHeight),
@@ -365,9 +365,9 @@ namespace Monogame_networking_test.Map_classes
 
                                 if (gameMode == GameFramework.mode.edit)
                                 {
-                            if ((_cell.item.switchable.targets != null) && (_cell.item.switchable.targets.Count > 0 && _cell.item.switchable.targets[0] == 999999))
+                            if ((cell.item.switchable.targets != null) && (cell.item.switchable.targets.Count > 0 && cell.item.switchable.targets[0] == 999999))
                                     { 
-                                        spriteBatch.DrawString(spriteFont, "To level " + _cell.item.switchable.nextLevelName, new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+20), Color.Wheat);
+                                        spriteBatch.DrawString(spriteFont, "To level " + cell.item.switchable.nextLevelName, new Vector2((x * squareWidth) - horizScrollOffset, (y * squareHeight) - vertScrollOffset+20), Color.Wheat);
                                     }
                                 }
                             }
@@ -411,7 +411,7 @@ namespace Monogame_networking_test.Map_classes
                 spriteBatch.Draw(texture, new Rectangle(i * squareWidth + screenPos.X, (squareHeight * -1) + screenPos.Y, squareWidth, squareHeight), new Rectangle(0, 0, 1, 1), edgeColor);
                 spriteBatch.Draw(texture, new Rectangle(i * squareWidth + screenPos.X, (mapHeight * squareHeight)+ screenPos.Y, squareWidth, squareHeight), new Rectangle(0, 0, 1, 1), edgeColor);
             }
-            MapCell _cell;
+            MapCell cell;
             for (int y = 0; y <= mapHeight-1; y++)
             {
                 for (int x = 0; x <= mapWidth-1; x++)
@@ -419,13 +419,13 @@ namespace Monogame_networking_test.Map_classes
                     //
                     // This should be the current square to work with.
                     //
-                    _cell = rows[y].items[x];
+                    cell = rows[y].items[x];
                     //
                     // draw the tile
                     //
                     spriteBatch.Draw(tileSet,
                         new Rectangle((x * squareWidth)+screenPos.X, (y * squareHeight) + screenPos.Y, squareWidth, squareHeight),
-                        getSourceRectangle(_cell.tile),edgeColor);
+                        getSourceRectangle(cell.tile),edgeColor);
 
                     
 

@@ -23,28 +23,28 @@ namespace Monogame_networking_test.Map_classes
         public Vector2 getFirstSquare(Map2D map,int menuHeight)
         {
             // get the top left visible square
-            Vector2 _firstSquare = new Vector2((int)System.Math.Floor(camLocation.X / map.tileWidth),
+            Vector2 firstSquare = new Vector2((int)System.Math.Floor(camLocation.X / map.tileWidth),
                                                (int)System.Math.Floor(camLocation.Y / map.tileHeight));
             
-            if (_firstSquare.X < 0f)
+            if (firstSquare.X < 0f)
             {
-                _firstSquare.X = 0f;
+                firstSquare.X = 0f;
             }
-            if (_firstSquare.Y < 0f)
+            if (firstSquare.Y < 0f)
             {
-                _firstSquare.Y = 0f;
+                firstSquare.Y = 0f;
             }
             // Capped so that the loops in Map2D, which go up to tilesWide, stay inside the grid;
             // with mapWidth 40 and tilesWide 10, first X is at most 30.
-            if (_firstSquare.X > map.mapWidth-tilesWide)
+            if (firstSquare.X > map.mapWidth-tilesWide)
             {
-                _firstSquare.X = map.mapWidth-tilesWide;
+                firstSquare.X = map.mapWidth-tilesWide;
             }
-            if (_firstSquare.Y > map.mapHeight-tilesHigh+menuHeight)
+            if (firstSquare.Y > map.mapHeight-tilesHigh+menuHeight)
             {
-                _firstSquare.Y = map.mapHeight-tilesHigh+menuHeight;
+                firstSquare.Y = map.mapHeight-tilesHigh+menuHeight;
             }
-            return _firstSquare;
+            return firstSquare;
         }
 
         public Vector2 getSquareOffset(Map2D map)

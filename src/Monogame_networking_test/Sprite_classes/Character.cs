@@ -219,17 +219,17 @@ namespace Monogame_networking_test.Sprite_classes
 
             if ((moveVector.Length() > 0 || animSpeedWhenStill>0) && camera.isVisible(sprite.location, map))
             {
-                double s;
+                double animSpeedModifier;
                 if(animSpeedWhenStill > 0)
                 {
-                    s = animSpeedWhenStill;
+                    animSpeedModifier = animSpeedWhenStill;
                 }
                 else
                 {
-                    s = speedModifier;
+                    animSpeedModifier = speedModifier;
                 }
 
-                animate(s);
+                animate(animSpeedModifier);
 
                 // A speedModifier below 2 counts as walking and 2 or more as running; only one
                 // loop plays at a time, and none while standing.
