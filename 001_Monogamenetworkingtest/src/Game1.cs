@@ -9,7 +9,6 @@ using Monogame_networking_test.Main_menu;
 using System.Diagnostics;
 using static System.Net.Mime.MediaTypeNames;
 using Monogame_networking_test.Map_classes;
-using System.Reflection.Metadata;
 
 namespace Monogame_networking_test
 {
