@@ -120,14 +120,13 @@ namespace Monogame_networking_test.Map_classes
         public Rectangle getSourceRectangle(int tileId)
         {
             Rectangle r = new Rectangle();
-            // tileId / tileSetWidth is integer division, so the floor only sees a whole number.
+            // tileId / tileSetWidth is integer division, so it counts whole rows.
             // With tileId 23 and 10 tiles per row, this gives row 2, so y = 128 for 64-pixel
             // tiles.
-            float rowFloat = (float)(Math.Floor((float)(tileId / tileSetWidth)) * tileHeight);
-            int row = (int)rowFloat;
+            int row = tileId / tileSetWidth * tileHeight;
             // Column is tileId minus whole rows, times the tile width. For tileId 23 the column is
             // 3, so x = 192.
-            int col = (int)((tileId - ((float)(Math.Floor((float)(tileId / tileSetWidth)))) * tileSetWidth) * tileWidth);
+            int col = (tileId - tileId / tileSetWidth * tileSetWidth) * tileWidth;
             r.Location = new Point(col, row);
             r.Width = tileWidth;
             r.Height = tileHeight;
